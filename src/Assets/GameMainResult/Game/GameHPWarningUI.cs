@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class GameHPWarningUI
+{
+	public Animator[] m_uiAnim;
+	public UILabel m_uiLabel;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class InputUI
+{
+	public UIImageButton m_uiLeft;
+	public UIImageButton m_uiRight;
+}

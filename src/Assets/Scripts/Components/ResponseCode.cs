@@ -1,0 +1,43 @@
+public class ResponseCode
+{
+	public const int ServerMaintenance = -9999;	//서버 점검중.
+	public const int MVersionChanged = -14;		//웹 요청시 마켓슬롯 버전이 변경되었음. ( 파일로딩 받아야 됨. )
+	public const int BVersionChanged = -13;		//웹 요청시 바이너리버전이 변경되었음. ( 마켓으로 이동 시켜야됨. )
+	public const int EncryptionError = -12;	//인코딩 에러. ( 정상적인 request 가 아니다. )
+	public const int ParamsMismatch = -11;		//parameter 들의 값이 타입과 맞지 않는 경우. 
+	public const int ParamsCountMismatch = -10;	//parameter 갯수가 일치하지 않는 경우.
+	public const int QueryFailed = -9;			//Query 문이 실패하는 경우.
+	public const int HttpCheckFailed = -7;		//http 통신 실패
+	public const int InvalidAuthority = -5;	//권한이 잘못된 경우.
+	public const int RVersionChanged = -4;		//웹 요청시 리소스버전이 변경되었음. ( 파일로딩 받아야 됨. )
+	public const int SessionDisconnected = -3;	//Session 만료되었음. ( core 가 인증이 되지 않았음. )
+	public const int AlreadyExist = -2;		//이미 존재하는 데이터.
+	public const int InvalidParams = -1;		//vector.count 보다 많이 인덱스 접근. 잘못된 값 접근. ( 과실에 의함. )
+	public const int Success = 0;				//성공
+	public const int InvalidID = 2;            //ID 오타.
+	public const int ExistedID = 3;			//이미 계정이 존재함.
+	public const int DuplicationNickname = 6; //중복된 닉네임.
+	public const int UnknownNickname = 7;		//해당 닉네임 찾을 수 없음.
+	public const int BlockedUser = 8;			//차단된 유저임.
+	public const int QuitAccount = 9;		//탈퇴한 계정.
+	public const int BadNickname = 10;			//사용할 수 없는 닉네임.
+	public const int InvalidCharacter = 20;	    //캐릭터번호 오타.
+	public const int NoHaveHeart = 21;			//보낼 하트가 없음.
+	public const int MaxHeart = 22;            //최대 하트에 도달함.
+	public const int InvalidProduct = 30;		//productid 오타.
+	public const int NotEnoughGold = 31;		//골드 없음.
+	public const int NotEnoughCash = 32;		//캐쉬 없음.
+	public const int PriceMismatch = 33;		//금액이 변경됨.
+	public const int ProductIsLocked = 36;		//캐릭터가 잠겨있는 경우 팔수없다.
+	public const int PetFullAtPetEgg = 37;		//펫의 개수가 최대치일때.
+	public const int NotEnoughFruit = 61;      //과일 부족
+	public const int NotEnoughFruitPoint = 62;	//과일 수확 포인트 모자람.
+	public const int NotTodayFruit = 63;		//오늘 수확 가능한 과일 아님.
+	public const int LimitOverExchangeCount = 64;	//과일 교환 가능 횟수 초과.
+	public const int BillingServiceFailed = 91;	//빌링서버 처리 실패.
+	public const int InvalidMissionID = 121;		//미션 ID 오류.
+	public const int InvalidMissionIndex = 122;	//미션 인덱스 오류.
+	public const int InvalidMissionPost = 123;		//우편으로 처리해야하는 미션이면서 우편번호가 유효하지 않음.
+	public const int MissionAlreadyComplete = 124;	//이미 완료한 미션입니다.
+	public const int AlreadyMarketReviewed = 131;  // 이미 마켓 리뷰함
+}
