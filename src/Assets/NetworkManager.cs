@@ -23,6 +23,11 @@ public class NetworkManager : MonoBehaviour
 		kMax = 5,
 	};
 
+	public enum ServerTypeList
+	{
+		kDev = 0,
+	};
+
 	private		const	string	m_nodeID				= "NODE0000000457";
 
 	private static NetworkManager m_instance = null;
@@ -159,6 +164,12 @@ public class NetworkManager : MonoBehaviour
 	private string			m_billingURL = string.Empty;
 	private string			m_pushURL = string.Empty;	
 	
+	public bool m_renlaren = false;
+	public bool IsRenlaren
+	{
+		get { return m_renlaren; }
+	}
+
 	public bool m_encrpyt = true;
 	public bool m_showEncryptedParam = false;
 
@@ -546,6 +557,27 @@ public class NetworkManager : MonoBehaviour
 	{
 		m_waitingServerResponse = false;
 		return m_xmlDoc;
+	}
+
+	public void RequestIncreaseFruitPoint( int type, string inviteCode, int amount )
+	{
+		StartCoroutine( IncreaseFruitPoint( type, inviteCode, amount ) );
+	}
+
+	IEnumerator IncreaseFruitPoint( int type, string inviteCode, int amount )
+	{
+		Post message = new Post( "increase_fruitpoint.php" );
+		message.AddField( "strId", Userkey );
+		message.AddField( "type", type );
+		message.AddField( "invitecode", inviteCode );
+		message.AddField( "amount", amount );
+
+		yield return StartCoroutine( Send( message ) );
+
+		if ( Success() )
+		{
+			GetResponseXml();
+		}
 	}
 
 	public void OnReconnect()

@@ -162,7 +162,7 @@ public class PopupManager : MonoBehaviour {
 	/// </summary>
 	/// <param name="msg">공지 내용</param>
 	/// <param name="wait">팝업 동시 사용</param>
-	public void AddNoticeSimple(string msg, bool wait) {
+	public void AddNoticeSimple(string msg, bool wait = false) {
 		NoticeSimpleParam param = new NoticeSimpleParam(msg);
 
 		if (m_uiNoticeSimple.gameObject.activeSelf) {

@@ -13,7 +13,7 @@ public class SpriteFill : MonoBehaviour {
 
 	public void Reset()
 	{
-		CameraParam cameraParam = SceneManager.Instance.GetScene().m_uiCameraMain;
+		Camera cameraParam = SceneManager.Instance.GetScene().m_uiCameraMain;
 		float cameraScaleHeight = cameraParam.orthographicSize * 2.0f;
 		float cameraScaleWidth = ( (float)Screen.width / (float)Screen.height ) * cameraScaleHeight;
 		

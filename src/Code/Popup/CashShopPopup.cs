@@ -251,7 +251,7 @@ public class CashShopPopup : Popup
     {
         switch (ret)
         {
-            case BillingManager.Return.kSucceed:
+            case BillingManager.Return.kSuccess:
                 SetItemListUI();    // update
                 break;
         }

@@ -814,7 +814,7 @@ public class PlayerInfo
 		}
 	}
 
-	public	void	PushRewardItem(Const.ItemCategory category, int itemId, int level, int amount, string msg, bool showPopup)
+	public	void	PushRewardItem(Const.ItemCategory category, int itemId, int level, int amount, string msg, bool showPopup = false)
 	{
 		RewardItem item = new RewardItem();
 		item.Category			= category;

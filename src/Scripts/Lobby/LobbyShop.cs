@@ -727,7 +727,7 @@ public class LobbyShop : MonoBehaviour
 				Dictionary<int, ShopItem> setItemlist = ShopItemInfo.Instance.GetShopItemList( Const.ItemCategory.kSetItem );
 
 				foreach( KeyValuePair<int, ShopItem> pair in setItemlist ) {
-					CharacterInfo characterInfo = ResourceManager.Instance.GetCharacterInfo( pair.Value.ItemId );
+					CharInfo characterInfo = ResourceManager.Instance.GetCharacterInfo( pair.Value.ItemId );
 					if( characterInfo == null ) {
 						continue;
 					}
@@ -737,7 +737,7 @@ public class LobbyShop : MonoBehaviour
 				Dictionary<int, ShopItem> shoplist = ShopItemInfo.Instance.GetShopItemList( category );
 
 				foreach( KeyValuePair<int, ShopItem> pair in shoplist ) {
-					CharacterInfo characterInfo = ResourceManager.Instance.GetCharacterInfo( pair.Value.ItemId );
+					CharInfo characterInfo = ResourceManager.Instance.GetCharacterInfo( pair.Value.ItemId );
 					if( characterInfo == null ) {
 						continue;
 					}

@@ -1432,6 +1432,9 @@ public class LoginScene : Scene
 
 	public void ConnectDradevoLogin()
 	{        
+		NetworkManager.Instance.GameServerURL = DradevoPlugin.Instance.GameURL;
+		NetworkManager.Instance.SysURL = DradevoPlugin.Instance.SysURL;
+		NetworkManager.Instance.GameCdnURL = DradevoPlugin.Instance.CdnURL;
 		StartCoroutine("CheckUrgentNotice");
 	}
 

@@ -167,7 +167,7 @@ public static class Extension
 		return xn.InnerText;
 	}
 
-	public static string GetAttrValue(this XmlDocument xml, string key, string attrKey)
+	public static string GetAttrValue(this XmlNode xml, string key, string attrKey)
 	{
 		XmlNode xn = xml.SelectSingleNode(key);
 

@@ -30,6 +30,21 @@ public class HelpXml
 		return xml;
 	}
 
+	public static string GetInnerValue(XmlDocument xml, string key)
+	{
+		return xml.GetInnerValue(key);
+	}
+
+	public static string GetAttrValue(XmlNode node, string key, string attrKey)
+	{
+		return node.GetAttrValue(key, attrKey);
+	}
+
+	public static string GetAttrValue(XmlNode node, string key)
+	{
+		return node.GetAttrValue(key);
+	}
+
 	public static bool GetValue(XmlNode node, string key, out string value)
 	{
 		XmlAttribute attribute = node.Attributes[key];

@@ -1825,13 +1825,13 @@ public class LobbyScene : Scene
 
 	public void SelectBgm()
 	{
-		if (ExLocalization.Instance.CurrentLanguage == ExLocalization.LocalLanguageCode.kKo)
+		if (ExLocalization.Instance.CurrentLanguage == ExLocalization.Language.kKorea)
 		{
-			this.audio.clip = m_bgm[(int)ExLocalization.LocalLanguageCode.kKo];
+			this.audio.clip = m_bgm[(int)ExLocalization.Language.kKorea];
 		}
 		else
 		{
-			this.audio.clip = m_bgm[(int)ExLocalization.LocalLanguageCode.kEn];
+			this.audio.clip = m_bgm[(int)ExLocalization.Language.kEnglish];
 		}
 	}
 

@@ -56,7 +56,7 @@ public class RandomBoxSlot : MonoBehaviour
 		string title = ResourceManager.Instance.GetString("ui_purchase_title");
 		string msg = ResourceManager.Instance.GetString("ui_purchase_msg");
 		
-		PopupManager.Instance.AddNotice(Notice.Type.kYesNo, title, msg, gameObject, "OnReturnPurchase");
+		PopupManager.Instance.AddNotice(Notice.Type.kYesNo, title, msg, gameObject, "OnReturnPurchase", false);
 	}
 	
 	private void

@@ -312,7 +312,7 @@ public class MailBoxPopup : Popup
                     {
                         case Const.ItemCategory.kReqItem:
                             {
-                                UserFriend friend = Friend.Instance.GetFriendKey(itemId);
+                                UserFriend friend = FriendInfo.Instance.GetFriend(itemId.ToString());
 
                                 if (friendGiftRequestCount.ContainsKey(friend))
                                 {

@@ -1,0 +1,7 @@
+public struct ImageNoticeInfo
+{
+	public string Title;
+	public string ImgUrl;
+	public string LinkUrl;
+	public int Platform;
+}

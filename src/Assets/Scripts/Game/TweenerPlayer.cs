@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TweenerPlayer : TweenController
+{
+	public void Play()
+	{
+		PlayTweenOpenAnim();
+	}
+}

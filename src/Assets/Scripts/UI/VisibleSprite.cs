@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class VisibleSprite : MonoBehaviour
+{
+	public void OnVisible(bool visible)
+	{
+		gameObject.SetActive(visible);
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class EffectBase : MonoBehaviour
+{
+	public abstract void Init(string param, Vector3 pos);
+}
