@@ -1,6 +1,6 @@
-// Stand-in for the game's servers: the data it shares with the client (the item, mission, reward and level tables
-// copied to the output under Resources/Xml, read with System.Xml) and, in one place, its own catalogue: the prices,
-// amounts and rewards that the client's tables do not hold.
+// Stand-in for the game's servers: the data it shares with the client (the item, mission and daily rank reward
+// tables copied to the output under Resources/Xml, read with System.Xml; the levels are the client's LevelInfo) and,
+// in one place, its own catalogue: the prices, amounts and rewards that the client's tables do not hold.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -84,7 +84,6 @@ public class GameData
 	private Dictionary<int, DataItem>[] m_items = new Dictionary<int, DataItem>[(int)Const.ItemCategory.kMax];
 	public Dictionary<int, Reward[]> Missions = new Dictionary<int, Reward[]>();		// mission id -> reward of each content index
 	public Dictionary<int, Reward> DailyRankRewards = new Dictionary<int, Reward>();	// rank id -> reward
-	public List<int> LevelExp = new List<int>();
 
 	public static string Folder
 	{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Behaviour, MonoBehaviour (life cycle by reflection, coroutines, Invoke), yield instructions.
+// Stand-in for the Unity engine: Behaviour, MonoBehaviour (life cycle by reflection, coroutines), yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -17,18 +17,16 @@ public static class Resources {
 	internal static Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 	static HashSet<string> s_logged = new HashSet<string>();
 
-	public static Object Load(string path) { return Load(path, null); }
-	public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 	public static Object Load(string path, Type type) {
-		string key = path + "|" + (type == null ? "" : type.FullName);
+		string key = path + "|" + type.FullName;
 		Object o;
 		if (s_cache.TryGetValue(key, out o) && o) return o;
 		string file = Find(path);
-		if (file != null && (type == null || type.IsAssignableFrom(typeof(TextAsset)))) {
+		if (file != null && type.IsAssignableFrom(typeof(TextAsset))) {
 			o = new TextAsset { name = Path.GetFileName(path), m_bytes = File.ReadAllBytes(file) };
 		} else {
 			if (s_logged.Add(path)) Debug.Log("[Resources] placeholder for " + path);
-			o = Placeholder(Path.GetFileName(path), type ?? typeof(GameObject));
+			o = Placeholder(Path.GetFileName(path), type == typeof(Object) ? typeof(GameObject) : type);
 		}
 		s_cache[key] = o;
 		return o;
@@ -43,13 +41,13 @@ public static class Resources {
 	}
 
 	// A blank asset: a game object outside the scene (holding the component when one is asked), or a plain object.
-	internal static Object Placeholder(string name, Type type) {
+	static Object Placeholder(string name, Type type) {
 		if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) {
 			GameObject go = new GameObject(name, false);
 			if (type == typeof(GameObject)) return go;
 			return type == typeof(Transform) ? go.transform : go.AddComponent(type);
 		}
-		Object o = (Object)Activator.CreateInstance(type == typeof(Object) ? typeof(GameObject) : type, true);
+		Object o = (Object)Activator.CreateInstance(type, true);
 		o.name = name;
 		return o;
 	}

@@ -175,6 +175,16 @@ public class GameScene : Scene {
 
 	void Awake () 
 	{
+		ResourceManager.Instance.Load(ResourceManager.ResourceType.kGameItemInfo);
+		ResourceManager.Instance.Load(ResourceManager.ResourceType.kEnemyInfo);
+		ResourceManager.Instance.Load(ResourceManager.ResourceType.kEnemyGameItemInfo);
+		ResourceManager.Instance.Load(ResourceManager.ResourceType.kStageInfo);
+		ResourceManager.Instance.Load(ResourceManager.ResourceType.kStageInfoRushMode);
+		ResourceManager.Instance.Load(ResourceManager.ResourceType.kBonusBoxInfo);
+		ResourceManager.Instance.Load(ResourceManager.ResourceType.kBoxInfo);
+		ResourceManager.Instance.Load(ResourceManager.ResourceType.kEffectInfo);
+		ResourceManager.Instance.Load(ResourceManager.ResourceType.kSkillMissileInfo);
+
 		///////////친구 UI
         m_friendUI.m_uiHPFriendTween.gameObject.SetActive(false);
 

@@ -46,7 +46,7 @@ public class MissionCategoryGoogleEventQuest : MissionCategoryData {
 		string name = string.Empty;
 		string msg = string.Empty;
 
-		msg = string.Format("google_event_quest_title_{0}\n", content.Index);
+		msg = string.Format("google_event_quest_title_{0}", content.Index);
 		name = ResourceManager.Instance.GetString(msg);
 		
 		msg = ResourceManager.Instance.GetString("ui_googleeventquest_complete");
