@@ -2,7 +2,6 @@
 // (Splash) and scene 1 (the root object with SceneManager and the managers found on it) when the scripts ask,
 // and runs frames until the scripts quit or the frame count given on the command line (default 600) is reached.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -24,7 +23,9 @@ public static class Scenes {
 	static readonly Type[] kMainScene = { typeof(SceneManager), typeof(NetworkManager), typeof(DradevoManager),
 		typeof(GCMManager), typeof(AtlasManager), typeof(BillingManager), typeof(ColorManager), typeof(FontManager),
 		typeof(MissionManager), typeof(PopupManager), typeof(ProfileManager), typeof(ShopUnlockManager),
-		typeof(GuideManager), typeof(ShotManager), typeof(SoundManager) };
+		typeof(GuideManager), typeof(ShotManager), typeof(SoundManager), typeof(ExLocalization) };
+	// ExLocalization.SetLanguage takes a language only when its inspector holds the string file of that name.
+	static readonly string[] kLanguageFiles = { "StringInfo_Kor", "StringInfo_Eng", "StringInfo_ChnSim", "StringInfo_Chn", "StringInfo_Jpn" };
 
 	public static void Load(int level) {
 		Console.WriteLine("[Host] loading scene " + level);
@@ -32,7 +33,11 @@ public static class Scenes {
 		root.SetActive(false);
 		foreach (Type t in level == 0 ? new Type[] { typeof(Splash) } : kMainScene) {
 			Component c = Add(root, t);
-			if (c is NetworkManager) ((NetworkManager)c).ServerType = NetworkManager.GameServerType.kLocalTestServer;
+			if (c is NetworkManager) {
+				((NetworkManager)c).ServerType = NetworkManager.GameServerType.kLocalTestServer;
+				((NetworkManager)c).m_marketCode = MarketCode.GOOGLE;	// the market Splash names too
+			}
+			if (c is ExLocalization) ((ExLocalization)c).m_LanguageTextAssets = Array.ConvertAll(kLanguageFiles, n => (TextAsset)Resources.Load("Xml/" + n, typeof(TextAsset)));
 			FillBlanks(c);
 		}
 		root.SetActive(true);
@@ -50,7 +55,7 @@ public static class Scenes {
 	static void FillBlanks(Component c, int depth) {
 		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsNotSerialized || f.GetValue(c) != null) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(c) != null) continue;
 				object v = Blank(c, f.Name, f.FieldType, depth);
 				if (v != null) f.SetValue(c, v);
 			}
