@@ -31,6 +31,7 @@ public static class Scenes {
 		Console.WriteLine("[Host] loading scene " + level);
 		GameObject root = new GameObject(level == 0 ? "Splash" : "Root");
 		root.SetActive(false);
+		if (level == 1) root.AddComponent<AudioSource>();	// SoundManager plays through its object's audio
 		foreach (Type t in level == 0 ? new Type[] { typeof(Splash) } : kMainScene) {
 			Component c = Add(root, t);
 			if (c is NetworkManager) {
@@ -49,15 +50,18 @@ public static class Scenes {
 
 	// Gives the null inspector fields of c what a scene would hold: blank child objects for GameObject, Transform and
 	// component fields (their own fields filled the same way, two levels deep), and, as Unity's deserializer does,
-	// empty arrays and lists and new instances of [Serializable] classes.
+	// empty arrays and lists and new instances of [Serializable] classes (their fields filled the same way).
 	public static void FillBlanks(Component c) { FillBlanks(c, 2); }
 
-	static void FillBlanks(Component c, int depth) {
-		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+	static void FillBlanks(Component c, int depth) { FillBlanks(c, c, depth); }
+
+	// o is the component or a [Serializable] object it holds; blank objects go under the component.
+	static void FillBlanks(object o, Component c, int depth) {
+		for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(c) != null) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(o) != null) continue;
 				object v = Blank(c, f.Name, f.FieldType, depth);
-				if (v != null) f.SetValue(c, v);
+				if (v != null) f.SetValue(o, v);
 			}
 	}
 
@@ -75,8 +79,11 @@ public static class Scenes {
 			go.SetActive(true);
 			return c;
 		}
-		if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
-			return Activator.CreateInstance(type);
+		if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null) {
+			object o = Activator.CreateInstance(type);
+			FillBlanks(o, owner, depth);
+			return o;
+		}
 		return null;
 	}
 }

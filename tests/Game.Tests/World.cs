@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // The one test helper: a fresh engine with the main scene as the Host loads it, the server stand-in on loopback,
@@ -23,6 +24,10 @@ public static class World
 		GameFriendsInfo.Release();
 		ShopItemInfo.Release();
 		LevelInfo.Release();
+		GameResultInfo.Release();
+		// The object pools hold the old engine's objects; the tables that fill them load once a process.
+		typeof(ObjectPoolManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(ResourceManager).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Engine.onLoadLevel = Scenes.Load;
 		Scenes.Load(1);
 	}

@@ -573,6 +573,29 @@ public class GameScene : Scene {
 		}
 	}
 	
+	IEnumerator Loading()
+	{
+		for (int i = 0; i < m_gameEffect.Length; ++i)
+			m_gameEffect[i].Init();
+		m_player = NGUITools.AddChild(m_parent, m_playerPrefab).GetComponent<Player>();
+		m_player.gameObject.SetActive(false);
+		m_friend = NGUITools.AddChild(m_parent, m_friendPrefab).GetComponent<Friend>();
+		m_friend.gameObject.SetActive(false);
+		GameGlobalManager.Instance.Player = m_player;
+		GameGlobalManager.Instance.Friend = m_friend;
+
+		GameFriendsInfo.Instance.ResetInGame(m_parent);
+		List<int> friendCharacterId = new List<int>();
+		for (int i = 0; i < GameFriendsInfo.Instance.FriendList.Count; ++i)
+			friendCharacterId.Add(GameFriendsInfo.Instance.FriendList[i].CharacterId);
+		ShotManager.Instance.InitObjectPool(PlayerInfo.Instance.CharacterId, friendCharacterId);
+
+		yield return StartCoroutine("RequestEvent");
+
+		ApplySkill();
+		m_loadingComplete = true;
+	}
+
 	void InitPlayer()
 	{
 		m_player.gameObject.SetActive(true);

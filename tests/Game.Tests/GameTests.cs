@@ -1,0 +1,401 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Xml;
+using UnityEngine;
+using Xunit;
+
+// The game's jobs through the scenes SceneManager loads (their prefabs get what they hold): the start from the ready
+// screen (req_gamestart), the game on the engine stand-in (no 2D physics: a test calls what the collisions call), and
+// the result scene (req_levelup, req_rankup), with the branches they rest on.
+public class GameTests
+{
+	// The ready screen's start opens the boost item popup; its start sends req_gamestart with the owned item to use
+	// and the one ticked to buy. The answer sets the game's data and boosts, a heart goes, and the game scene follows.
+	[Fact]
+	public void StartingAGameUsesAHeartAndAppliesTheBoostItemsUsedAndBought()
+	{
+		Lobby(a => a.Items(Const.ItemCategory.kBoostItem)[1] = new OwnedItem { Id = 1, Amount = 2 });
+		SelectBoostItemPopup popup = OpenBoostItems();
+		BoostItemSlot buy = Array.Find(popup.GetComponentsInChildren<BoostItemSlot>(), s => s.ItemId == (int)Const.BoostItemType.kHPUp);
+		buy.SendMessage("OnBtBoostItemSlot", buy.gameObject);
+		popup.SendMessage("OnBtMessage", new GameObject("Bt_Start"));
+		Assert.True(World.RunUntil(() => SceneManager.Instance.IsScene(Const.SceneType.kGameScene), 200), World.Log.ToString());
+
+		Account a = World.Server.Account;
+		lock (a) {
+			Assert.Equal(4, a.Heart);
+			Assert.Equal(1, a.GetItem(Const.ItemCategory.kBoostItem, 1).Amount);
+			Assert.Equal(GameData.kStartGold - GameData.kBoostProducts[1][1], a.Gold);
+		}
+		Assert.Equal(4, PlayerInfo.Instance.Heart);
+		Assert.Equal(1, PlayerInfo.Instance.GetInvenItem(Const.ItemCategory.kBoostItem, 1).Amount);
+		Assert.Equal(GameData.kStartGold - GameData.kBoostProducts[1][1], PlayerInfo.Instance.Gold);
+		Assert.True(PlayerInfo.Instance.IsBoost(Const.BoostItemType.kExpUp));
+		Assert.True(PlayerInfo.Instance.IsBoost(Const.BoostItemType.kHPUp));
+		Assert.False(PlayerInfo.Instance.IsBoost(Const.BoostItemType.kStartBooster));
+		Assert.Equal(Const.kDefaultHp, PlayerInfo.Instance.HP);
+	}
+
+	// No heart: the client's own check stops at the ready screen, and when only the server knows (its heart count ran
+	// out), its refusal (21) ends in the same notice; neither starts the game or spends a heart.
+	[Fact]
+	public void WithoutAHeartTheGameDoesNotStart()
+	{
+		Lobby();
+		SelectBoostItemPopup popup = OpenBoostItems();
+		lock (World.Server.Account) {
+			World.Server.Account.Heart = 0;
+			World.Server.Account.LastHeartTime = Account.Now;
+		}
+		popup.SendMessage("OnBtMessage", new GameObject("Bt_Start"));
+		Notice notice = PopupManager.Instance.m_uiNotice;
+		Assert.True(World.RunUntil(() => notice.gameObject.activeSelf, 200), World.Log.ToString());
+		Assert.Equal(ResourceManager.Instance.GetString("ui_notenough_heart"), notice.m_LbMessage.text);
+		Assert.Equal(5, PlayerInfo.Instance.Heart);
+		notice.OnBtMessage(new GameObject("Bt_No"));
+		popup.SendMessage("OnBtMessage", new GameObject("Bt_Close"));
+
+		PlayerInfo.Instance.Heart = 0;
+		Find<LobbyReady>().SendMessage("OnBtMessage", new GameObject("Bt_Start"));
+		Assert.True(notice.gameObject.activeSelf);
+		Assert.Equal(ResourceManager.Instance.GetString("ui_notenough_heart"), notice.m_LbMessage.text);
+		Assert.False(popup.gameObject.activeSelf);
+		World.RunUntil(() => false, 30);
+		Assert.True(SceneManager.Instance.IsLobbyScene());
+		lock (World.Server.Account)
+			Assert.Equal(0, World.Server.Account.Heart);
+	}
+
+	// The game: distance runs with time; what the player's collisions hand on (an item eaten, an enemy hit) counts gold,
+	// points and fruit; the hit that empties the HP ends the game, and req_gameresult saves it before the result scene.
+	[Fact]
+	public void TheGameCountsDistanceGoldPointsAndFruitAndSavesTheResult()
+	{
+		Lobby();
+		GameScene game = StartGame();
+		Player player = GameGlobalManager.Instance.Player;
+		World.RunUntil(() => false, 15);
+		Assert.InRange(game.Distance, 5f, 50f);
+
+		ItemGold gold = World.Add<ItemGold>(g => { g.m_gold = 30; g.m_value = 250; });
+		player.CollideItem(gold);
+		ItemFruit fruit = World.Add<ItemFruit>(f => { f.Category = Const.GameItemCategory.kFruit; f.m_type = Const.ItemFruitType.kFruit3; });
+		player.CollideItem(fruit);
+		player.CollideEnemy(null);
+		Assert.True(player.IsDie);
+		int distance = (int)game.Distance;
+		Assert.True(World.RunUntil(() => SceneManager.Instance.IsScene(Const.SceneType.kGameResultScene), 300), World.Log.ToString());
+
+		Assert.Equal(260, GameResultInfo.Instance.GamePoint);
+		Assert.Equal(30, GameResultInfo.Instance.Gold);
+		Assert.Equal(2, GameResultInfo.Instance.Exp);
+		Assert.Equal(distance, GameResultInfo.Instance.Distance);
+		Assert.True(GameResultInfo.Instance.NewRecord);
+		Assert.Equal(1, PlayerInfo.Instance.GetFruitAmount((int)Const.ItemFruitType.kFruit3));
+		Assert.Equal(1, PlayerInfo.Instance.TodayPlayCount);
+		Account a = World.Server.Account;
+		lock (a) {
+			Assert.Equal(GameData.kStartGold + 30, a.Gold);
+			Assert.Equal(2, a.Exp);
+			Assert.Equal(260, a.RankGamePoint);
+			Assert.Equal(distance, a.Distance);
+			Assert.Equal(1, a.Fruit[(int)Const.ItemFruitType.kFruit3]);
+		}
+	}
+
+	// The seventh kind of fruit switches to the bonus mode: no distance while it lasts (its inspector time), then the
+	// normal mode again.
+	[Fact]
+	public void AllSevenFruitsStartTheBonusModeForItsTime()
+	{
+		Lobby();
+		GameScene game = StartGame();
+		Player player = GameGlobalManager.Instance.Player;
+		for (int i = 0; i < (int)Const.ItemFruitType.kMax; i++) {
+			Assert.False(game.IsBonusMode());
+			player.CollideItem(World.Add<ItemFruit>(f => { f.Category = Const.GameItemCategory.kFruit; f.m_type = (Const.ItemFruitType)i; }));
+		}
+		Assert.True(game.IsBonusMode());
+		float distance = game.Distance;
+		World.RunUntil(() => false, 60);
+		Assert.True(game.IsBonusMode());
+		Assert.Equal(distance, game.Distance);
+		Assert.True(World.RunUntil(() => game.IsDefaultMode(), 60), World.Log.ToString());
+		World.RunUntil(() => false, 10);
+		Assert.True(game.Distance > distance);
+	}
+
+	// The day's events (get_event, asked while the game loads): an event enemy's probability puts it in the enemy
+	// waves, an event item's replaces the item's drop probability.
+	[Fact]
+	public void TheDaysEventsEnterTheEnemyWavesAndTheDrops()
+	{
+		Lobby(a => {
+			a.EventEnemies.Add(new KeyValuePair<string, int>("enemyEvent1", 100));
+			a.EventItems.Add(new KeyValuePair<string, int>("event1", 40));
+		});
+		StartGame();
+		Assert.Equal(40, ResourceManager.Instance.GetGameItemInfo("event1").DropProb);
+		string[] wave = GameGlobalManager.Instance.EnemyManager.GetEnemyRandom(0, 5);
+		Assert.Equal(5, wave.Length);
+		Assert.Contains(ResourceManager.Instance.GetEnemyInfo("enemyEvent1").ObjectName, wave);
+	}
+
+	// The result screen's lobby button adds the game's exp and gold to the player; the exp that reaches the next level
+	// (LevelInfo) asks req_levelup, whose answer sets the level, fills the hearts and shows the level-up popup, and its
+	// OK goes on to the lobby.
+	[Fact]
+	public void TheResultAddsExpAndGoldAndLevelsUp()
+	{
+		Lobby(a => { a.Exp = 95; a.Heart = 2; a.LastHeartTime = Account.Now; });
+		GameOver(500, 30, 5);
+		Assert.Equal(95, PlayerInfo.Instance.Exp);
+		PressLobby();
+		LevelUpPopup popup = null;
+		Assert.True(World.RunUntil(() => (popup = Find<LevelUpPopup>()) != null, 300), World.Log.ToString());
+
+		Assert.Equal(2, PlayerInfo.Instance.Level);
+		Assert.Equal(100, PlayerInfo.Instance.Exp);
+		Assert.Equal(GameData.kStartGold + 30, PlayerInfo.Instance.Gold);
+		Assert.Equal(5, PlayerInfo.Instance.Heart);
+		Assert.Equal("2", popup.m_uiLevel.text);
+		Assert.Equal(GameData.kLevelUpGold.ToString(), popup.m_uiRewardGold.text);
+		lock (World.Server.Account) {
+			Assert.Equal(2, World.Server.Account.Level);
+			Assert.Equal(GameData.kStartGold + 30 + GameData.kLevelUpGold, World.Server.Account.Gold);
+		}
+		popup.SendMessage("OnBtMessage", new GameObject("Bt_Ok"));
+		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene(), 300), World.Log.ToString());
+		Assert.Equal(2, PlayerInfo.Instance.Level);
+	}
+
+	// LevelInfo's boundaries: the exp one short of the next level asks nothing and goes to the lobby; the exact amount
+	// is a level up; the last level never levels up.
+	[Fact]
+	public void OnlyTheExpOfTheNextLevelLevelsUp()
+	{
+		LevelInfo levels = LevelInfo.Instance;
+		Assert.False(levels.IsLevelUp(1, levels.GetExp(2) - 1));
+		Assert.True(levels.IsLevelUp(1, levels.GetExp(2)));
+		Assert.True(levels.IsLevelUp(2, levels.GetExp(4)));
+		Assert.False(levels.IsLevelUp(levels.kLevelMax, int.MaxValue));
+
+		Lobby(a => a.Exp = levels.GetExp(2) - 6);
+		GameOver(500, 30, 5);
+		PressLobby();
+		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene(), 300), World.Log.ToString());
+		Assert.Equal(1, PlayerInfo.Instance.Level);
+		Assert.Equal(levels.GetExp(2) - 1, PlayerInfo.Instance.Exp);
+		Assert.Null(Find<LevelUpPopup>());
+		lock (World.Server.Account)
+			Assert.Equal(1, World.Server.Account.Level);
+	}
+
+	// The best score: a lower one keeps the old record, a higher one replaces it; passing a friend with it is a rank up
+	// (req_rankup: fruit points, the rank-up popup) before the lobby.
+	[Fact]
+	public void AHigherScoreReplacesTheRecordAndPassingAFriendIsARankUp()
+	{
+		Lobby(a => a.RankGamePoint = 500);
+		// A friend ahead of the player, as the ranking lists the platform's friends (the platform stand-in has none).
+		FriendInfo.Instance.AddFriend(new UserFriend { Userkey = "200002", Nickname = "Bora", Status = FriendStatus.kFriend, RankGamePoint = 1000 });
+		FriendInfo.Instance.InitRankingList();
+		Assert.Equal(2, FriendInfo.Instance.GetMyRank());
+		GameResultInfo.Instance.SetResult(400, 0, 0, 0, 0);
+		Assert.False(GameResultInfo.Instance.NewRecord);
+		Assert.Equal(500, GameResultInfo.Instance.GamePointRecord);
+
+		int fruitPoint = PlayerInfo.Instance.FruitPoint;
+		GameOver(1200, 0, 0);
+		Assert.True(GameResultInfo.Instance.NewRecord);
+		Assert.Equal(1200, GameResultInfo.Instance.GamePointRecord);
+		PressLobby();
+		RankUpPopup popup = null;
+		Assert.True(World.RunUntil(() => (popup = Find<RankUpPopup>()) != null, 300), World.Log.ToString());
+		Assert.Equal(1, FriendInfo.Instance.GetMyRank());
+		Assert.Equal(fruitPoint + GameData.kRankUpPoint, PlayerInfo.Instance.FruitPoint);
+		popup.SendMessage("OnBtMessage", new GameObject("Bt_Ok"));
+		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene(), 300), World.Log.ToString());
+	}
+
+	const string kUserKey = "123456";	// the guest key the platform stand-in derives from the device id below
+
+	// The lobby as the program reaches it: the login scene and the lobby scene that SceneManager loads (their prefabs
+	// get the components they hold), signed in with the device id that makes kUserKey; world sets the server's account.
+	static void Lobby(Action<Account> world = null)
+	{
+		World.NewGame();
+		Account a = World.Server.Account;
+		lock (a) {
+			a.Join(kUserKey, "Momo");
+			a.LoginDay = Account.Now / 86400;
+			if (world != null) world(a);
+		}
+		PlayerPrefs.SetString("DradevoDeviceID", "001e240" + new string('0', 25));
+		DressPrefabs();
+		// ShotManager's inspector: a shot (its sprite for each character level) for the ready screen's icon and the game.
+		Shot shot = Prefab<Shot>("Prefabs/Game/Shot");
+		shot.m_spriteMainLevel = new Sprite[8];
+		ShotParam param = new ShotParam { prefab = shot.gameObject };
+		ShotManager.Instance.m_paramCharacter = new ShotTypeParam[] { new ShotTypeParam { shotParam = new ShotParam[] { param } } };
+		ShotManager.Instance.m_paramPunch = new ShotTypeParam { shotParam = new ShotParam[] { param } };
+		Prefab<LoginScene>("Prefabs/Scene/LoginScene", typeof(UnityEngine.Object)).m_prefabUI = Prefab<LoginMain>("Prefabs/UI/LoginMain").gameObject;
+		LobbyScene lobby = Prefab<LobbyScene>("Prefabs/Scene/LobbyScene", typeof(UnityEngine.Object));
+		lobby.m_prefabMyInfo = Prefab<LobbyMyInfo>("Prefabs/UI/LobbyMyInfo").gameObject;
+		lobby.m_prefabMain = Prefab<LobbyMain>("Prefabs/UI/LobbyMain").gameObject;
+		lobby.m_prefabReadyCharacter = Prefab<LobbyReady>("Prefabs/UI/LobbyReady").gameObject;
+		lobby.m_prefabShop = Prefab<LobbyShop>("Prefabs/UI/LobbyShop").gameObject;
+		lobby.m_prefabFruitPoint = Prefab<LobbyFruitPoint>("Prefabs/UI/LobbyFruitPoint").gameObject;
+		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene() && SceneManager.Instance.GetLobbyScene().LobbyWait), World.Log.ToString());
+	}
+
+	static T Find<T>() where T : Component
+	{
+		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+	}
+
+	// The ready screen's start, and the boost item popup it opens (its prefab: the popup, its four slots, the random box's).
+	static SelectBoostItemPopup OpenBoostItems()
+	{
+		GameObject prefab = (GameObject)Resources.Load(ResourceManager.Instance.GetPopupInfo("selectboostitem").Path, typeof(GameObject));
+		prefab.AddComponent<AudioSource>();
+		SelectBoostItemPopup popup = prefab.AddComponent<SelectBoostItemPopup>();
+		popup.m_boostItemSlot = new BoostItemSlot[4];
+		popup.m_uiDescription = new GameObject[4];
+		for (int i = 0; i < 4; i++) {
+			popup.m_boostItemSlot[i] = Put<BoostItemSlot>(Child(popup.transform, "Slot" + i), s => s.m_popup = popup);
+			popup.m_uiDescription[i] = Child(popup.transform, "Description" + i);
+		}
+		popup.m_uiRandomBoxSlot = Put<RandomBoxSlot>(Child(popup.transform, "RandomBox"), s => s.m_popup = popup);
+		Scenes.FillBlanks(popup);
+		Find<LobbyReady>().SendMessage("OnBtMessage", new GameObject("Bt_Start"));
+		SelectBoostItemPopup shown = Find<SelectBoostItemPopup>();
+		Assert.NotNull(shown);
+		return shown;
+	}
+
+	// A game's end as req_gameresult answers it (the server's account too), then the result scene SceneManager loads.
+	static void GameOver(int point, int gold, int exp)
+	{
+		lock (World.Server.Account) {
+			World.Server.Account.Exp += exp;
+			World.Server.Account.Gold += gold;
+		}
+		GameResultInfo.Instance.Reset();
+		GameResultInfo.Instance.SetResult(point, gold, exp, 0, 0);
+		GameResultScene scene = Prefab<GameResultScene>("Prefabs/Scene/GameResultScene", typeof(UnityEngine.Object));
+		scene.m_prefabMain = Prefab<GameResultMain>("Prefabs/UI/GameResultMain").gameObject;
+		scene.m_prefabFront = Prefab<GameResultFront>("Prefabs/UI/GameResultFront").gameObject;
+		Prefab<LevelUpPopup>(ResourceManager.Instance.GetPopupInfo("levelup").Path);
+		Prefab<RankUpPopup>(ResourceManager.Instance.GetPopupInfo("rankup").Path);
+		SceneManager.Instance.SetNextScene(Const.SceneType.kGameResultScene);
+		Assert.True(World.RunUntil(() => Find<GameResultMain>() != null, 300), World.Log.ToString());
+	}
+
+	static void PressLobby()
+	{
+		Find<GameResultMain>().SendMessage("OnBtMessage", new GameObject("Bt_Lobby"));
+	}
+
+	// The ready screen's start to the game scene that SceneManager loads, playing.
+	static GameScene StartGame()
+	{
+		GameScenePrefab();
+		SelectBoostItemPopup popup = OpenBoostItems();
+		popup.SendMessage("OnBtMessage", new GameObject("Bt_Start"));
+		Assert.True(World.RunUntil(() => SceneManager.Instance.GetGameScene() != null && SceneManager.Instance.GetGameScene().IsPlaying, 300), World.Log.ToString());
+		return SceneManager.Instance.GetGameScene();
+	}
+
+	// The blank prefab the engine stand-in gives for path, holding T (and the AudioSource the scripts play through).
+	static T Prefab<T>(string path, Type asked = null) where T : Component
+	{
+		GameObject prefab = (GameObject)Resources.Load(path, asked ?? typeof(GameObject));
+		return Put<T>(prefab);
+	}
+
+	// The game's prefabs that its tables name hold their component (a box's by its category), with what it reads.
+	static void DressPrefabs()
+	{
+		Dictionary<string, Type> boxes = new Dictionary<string, Type> { { "treasurebox", typeof(TreasureBox) },
+			{ "friendbox", typeof(FriendBox) }, { "missilebox", typeof(MissileBox) }, { "potionbox", typeof(PotionBox) }, { "cloud", typeof(Cloud) } };
+		Dress("GameItemInfo", "prefab", n => typeof(Item));
+		Dress("EnemyInfo", "prefab", n => typeof(Enemy));
+		Dress("EffectInfo", "prefab", n => typeof(EffectObject));
+		Dress("BoxInfo", "prefab", n => boxes[n.Attributes["category"].Value]);
+		Dress("MissionInfo", "gameuiprefab", n => typeof(EventGameUI));
+		Component box = ((GameObject)Resources.Load("Prefabs/Game/Box/treasureBox", typeof(GameObject))).GetComponent<TreasureBox>();
+		typeof(TreasureBox).GetField("m_sprite", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(box, new Sprite[1]);
+	}
+
+	static void Dress(string table, string attribute, Func<XmlNode, Type> type)
+	{
+		foreach (XmlNode n in HelpXml.LoadInResource("Xml/" + table).SelectNodes("//*[@" + attribute + "]")) {
+			GameObject p = (GameObject)Resources.Load(n.Attributes[attribute].Value, typeof(GameObject));
+			Type t = type(n);
+			if (p.GetComponent(t.Name) == null)
+				Scenes.FillBlanks((Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(t).Invoke(p, null));
+		}
+	}
+
+	// The game scene's prefab as SceneManager loads it, with what its inspector holds.
+	static GameScene GameScenePrefab()
+	{
+		GameScene g = Prefab<GameScene>("Prefabs/Scene/GameScene", typeof(UnityEngine.Object));
+		Transform t = g.transform;
+		foreach (string name in new string[] { "Player", "Friend" }) {
+			Player p = Prefab<Player>("Prefabs/Game/" + name);
+			p.enabled = name == "Player";
+			Put<Friend>(p.gameObject).enabled = name == "Friend";
+			if (name == "Player") g.m_playerPrefab = p.gameObject; else g.m_friendPrefab = p.gameObject;
+		}
+		g.m_friendPrefab.SetActive(false);
+		g.m_modeStrategy[(int)Const.ModeType.kNormal] = Put<ModeStrategyNormal>(Child(t, "Normal"));
+		g.m_modeStrategy[(int)Const.ModeType.kFever] = Put<ModeStrategyFever>(Child(t, "Fever"));
+		g.m_modeStrategy[(int)Const.ModeType.kBonus] = Put<ModeStrategyBonus>(Child(t, "Bonus"));
+		g.m_modeStrategy[(int)Const.ModeType.kBonusShort] = Put<ModeStrategyBonus>(Child(t, "BonusShort"));
+		g.m_modeStrategy[(int)Const.ModeType.kGuide] = Put<ModeStrategyGuide>(Child(t, "Guide"));
+		g.m_modeStrategy[(int)Const.ModeType.kRushMode] = Put<ModeStrategyRushMode>(Child(t, "RushMode"));
+		g.m_modeStrategy[(int)Const.ModeType.kBonus].m_modeTime = 3f;
+		g.m_modeStrategy[(int)Const.ModeType.kBonusShort].m_modeTime = 1f;
+		g.m_manager.m_dropItem = Put<DropItemManager>(Child(t, "DropItem"));
+		g.m_manager.m_enemy = Put<EnemyManager>(Child(t, "Enemy"));
+		g.m_manager.m_skill = Put<SkillManager>(Child(t, "Skill"));
+		g.m_gameEffect = new GameEffectUI[(int)GameScene.GameEffectType.kMax];
+		for (int i = 0; i < g.m_gameEffect.Length; i++) {
+			GameObject e = Prefab<EffectText>("Prefabs/Game/Effect" + i).gameObject;
+			g.m_gameEffect[i] = new GameEffectUI { m_prefab = e, m_uiParent = Child(t, "Effects"), m_max = 2 };
+		}
+		for (int i = 0; i < g.m_bonus.m_uiFruit.Length; i++) {
+			GameObject f = Child(t, "Fruit" + i);
+			g.m_bonus.m_uiFruit[i] = Put<UISprite>(f);
+			Put<TweenController>(f);
+		}
+		g.m_gameText.m_uiGold = new UILabel[] { Put<UILabel>(Child(t, "Gold")) };
+		g.m_gameText.m_uiGamePoint = new UILabel[] { Put<UILabel>(Child(t, "Point")) };
+		g.m_gameText.m_uiDistance = new UILabel[] { Put<UILabel>(Child(t, "Distance")) };
+		g.m_prefabEnemyWaveWarning = Prefab<TweenController>("Prefabs/Game/Warning").gameObject;
+		g.m_prefabEnemyWaveSiren = Prefab<TweenController>("Prefabs/Game/Siren").gameObject;
+		return g;
+	}
+
+	static GameObject Child(Transform parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		return go;
+	}
+
+	// T added to go (with the AudioSource the scripts play through); refs, the references inside its prefab, before
+	// the blank ones.
+	static T Put<T>(GameObject go, Action<T> refs = null) where T : Component
+	{
+		if (go.GetComponent<AudioSource>() == null)
+			go.AddComponent<AudioSource>();
+		T c = go.AddComponent<T>();
+		if (refs != null) refs(c);
+		Scenes.FillBlanks(c);
+		return c;
+	}
+}
