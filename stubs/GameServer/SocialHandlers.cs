@@ -27,6 +27,7 @@ public partial class GameServer
 
 		m_routes["exchange_fruittopoint.php"] = ExchangeFruitToPoint;
 		m_routes["open_fruitpointbox.php"] = OpenFruitPointBox;
+		m_routes["increase_fruitpoint.php"] = q => { Account.FruitPoint += q.Int("amount"); Res r = new Res(ResponseCode.Success); FruitPoint(r, r.Root); return r; };
 	}
 
 	private List<User> FriendRequests()

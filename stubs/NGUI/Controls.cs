@@ -1,5 +1,5 @@
 // Replacement of the NGUI toolkit: controls (UIButtonMessage, UIImageButton, UIInput, UISlider, UISpriteAnimation).
-// Input reaches them as the messages NGUI sends (OnClick, OnPress, typed text through UIInput.Append).
+// Input reaches them as the messages NGUI sends (OnClick, OnPress).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,8 +28,6 @@ public class UIImageButton : MonoBehaviour {
 
 public class UIInput : MonoBehaviour {
 	public UILabel label;
-	public GameObject eventReceiver;
-	public string functionName = "OnSubmit";
 	[SerializeField] string m_text = "";
 	[SerializeField] string m_defaultText = "";
 
@@ -45,22 +43,6 @@ public class UIInput : MonoBehaviour {
 
 	void UpdateLabel() {
 		if (label != null) label.text = (m_text.Length == 0) ? m_defaultText : m_text;
-	}
-
-	// Typed characters: '\b' erases, a line break submits; each change sends OnInputChanged.
-	public void Append(string input) {
-		foreach (char c in input) {
-			if (c == '\n' || c == '\r') { Submit(); return; }
-			if (c == '\b') { if (m_text.Length > 0) m_text = m_text.Substring(0, m_text.Length - 1); }
-			else m_text += c;
-			UpdateLabel();
-			SendMessage("OnInputChanged", this, SendMessageOptions.DontRequireReceiver);
-		}
-	}
-
-	public void Submit() {
-		GameObject receiver = (eventReceiver != null) ? eventReceiver : gameObject;
-		receiver.SendMessage(functionName, m_text, SendMessageOptions.DontRequireReceiver);
 	}
 }
 

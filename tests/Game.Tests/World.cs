@@ -28,6 +28,7 @@ public static class World
 		// The object pools hold the old engine's objects; the tables that fill them load once a process.
 		typeof(ObjectPoolManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(ResourceManager).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(Friends).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);	// the platform's friend list
 		Engine.onLoadLevel = Scenes.Load;
 		Scenes.Load(1);
 	}

@@ -201,13 +201,13 @@ public static class Extension
 
 	public static string GetInnerValue(this XmlNode node, string key)
 	{
-		if (node[key] == null)
+		if (node.SelectSingleNode(key) == null)
 		{
 			Debug.LogWarning("GetInnerValue fail - key:" + key + ", node : " + node.OuterXml);
 			return string.Empty;
 		}
 
-		return node[key].InnerText;
+		return node.SelectSingleNode(key).InnerText;
 	}
 
 	public static void ChangeLayersRecursively(this Transform trans, int layer)

@@ -1,0 +1,212 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The lobby's jobs beside the shop: the mail box, friends (a request, a gift of fruit), missions. Each starts from the
+// button the player presses and goes through the scripts' own popups, slots, NetworkManager + Post and the lobby's
+// reward loop, against the server stand-in; then the error paths they rest on.
+public class LobbyTests
+{
+	// A prefab the project doesn't hold: the blank one the engine stand-in gives for path (asked as GameObject, or as
+	// the type SceneManager asks) gets T with its inspector fields filled, active or not as the prefab is saved.
+	internal static T Prefab<T>(string path, bool active = true, Type asked = null) where T : Component
+	{
+		GameObject prefab = (GameObject)Resources.Load(path, asked ?? typeof(GameObject));
+		if (prefab.GetComponent<T>() != null)
+			return prefab.GetComponent<T>();
+		T c = prefab.AddComponent<T>();
+		Scenes.FillBlanks(c);
+		prefab.SetActive(active);
+		return c;
+	}
+
+	// The login as SceneManager runs it (LoginScene, the platform's guest key "123456" of the device id below) and the
+	// lobby it moves to, once its main loop runs. world sets the server's account first (today's login gift is taken).
+	// The lobby prefab holds its sub-scenes, saved inactive until shown, and the lobby's reward popup.
+	internal static LobbyScene EnterLobby(Action<Account> world = null)
+	{
+		World.NewGame();
+		Account a = World.Server.Account;
+		lock (a) {
+			a.Join("123456", "Momo");
+			a.LoginDay = Account.Now / 86400;
+			if (world != null)
+				world(a);
+		}
+		PlayerPrefs.SetString("DradevoDeviceID", "001e240" + new string('0', 25));
+		Prefab<LoginScene>("Prefabs/Scene/LoginScene", true, typeof(UnityEngine.Object)).m_prefabUI = Prefab<LoginMain>("Prefabs/UI/LoginMain").gameObject;
+		LobbyScene lobby = Prefab<LobbyScene>("Prefabs/Scene/LobbyScene", true, typeof(UnityEngine.Object));
+		lobby.gameObject.AddComponent<AudioSource>();
+		lobby.m_prefabMyInfo = Prefab<LobbyMyInfo>("Prefabs/UI/LobbyMyInfo", false).gameObject;
+		lobby.m_prefabMain = Prefab<LobbyMain>("Prefabs/UI/LobbyMain", false).gameObject;
+		lobby.m_prefabReadyCharacter = Prefab<LobbyReady>("Prefabs/UI/LobbyReady", false).gameObject;
+		lobby.m_prefabShop = Prefab<LobbyShop>("Prefabs/UI/LobbyShop", false).gameObject;
+		lobby.m_prefabFruitPoint = Prefab<LobbyFruitPoint>("Prefabs/UI/LobbyFruitPoint", false).gameObject;
+		Prefab<RewardItemPopup>("Prefabs/Popup/rewarditem");
+		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene() && SceneManager.Instance.GetLobbyScene().LobbyWait), World.Log.ToString());
+		return SceneManager.Instance.GetLobbyScene();
+	}
+
+	// What UIButtonMessage does on a click: OnBtMessage with the button's object, named as in the prefab.
+	internal static void Press(Component c, string button)
+	{
+		c.SendMessage("OnBtMessage", new GameObject(button));
+	}
+
+	internal static T Find<T>() where T : Component
+	{
+		T found = null;
+		Assert.True(World.RunUntil(() => (found = (T)UnityEngine.Object.FindObjectOfType(typeof(T))) != null, 300), typeof(T) + " never shown\n" + World.Log);
+		return found;
+	}
+
+	internal static void Until(Func<bool> done)
+	{
+		Assert.True(World.RunUntil(done, 300), World.Log.ToString());
+	}
+
+	[Fact]
+	public void ReceivingAMailAddsItsRewardAndTakesItFromTheMailBox()
+	{
+		Account a = null;
+		EnterLobby(x => { a = x; x.Gold = 1000; x.AddMail(GameData.kMailGift, GameData.kMsgReward, string.Empty, (int)Const.ItemCategory.kGold, 0, 1, 500); });
+		Prefab<MailBoxPopup>("Prefabs/Popup/mailbox");
+		Prefab<MailSlot>("Prefabs/Slot/mail");
+		Assert.Equal(1, PlayerInfo.Instance.MailBoxCount);
+
+		Press(Find<LobbyMain>(), "Bt_Mail");
+		Press(Find<MailSlot>(), "btn_receive");
+		Until(() => PlayerInfo.Instance.Gold == 1500);
+		Assert.Equal(0, PlayerInfo.Instance.MailBoxCount);
+		lock (a) {
+			Assert.Empty(a.Mails);
+			Assert.Equal(1500, a.Gold);
+		}
+	}
+
+	// A deco into a full deco inventory: the slot turns to "receive disabled", the mail stays, no deco comes.
+	[Fact]
+	public void ADecoMailWaitsWhileTheDecoInventoryIsFull()
+	{
+		Account a = null;
+		EnterLobby(x => {
+			a = x;
+			x.DecoInvenAmount = 1;
+			x.Items(Const.ItemCategory.kDeco)[1] = new OwnedItem { Id = 1 };
+			x.AddMail(GameData.kMailGift, GameData.kMsgReward, string.Empty, (int)Const.ItemCategory.kDeco, 2, 1, 1);
+		});
+		Prefab<MailBoxPopup>("Prefabs/Popup/mailbox");
+		Prefab<MailSlot>("Prefabs/Slot/mail");
+
+		Press(Find<LobbyMain>(), "Bt_Mail");
+		MailSlot slot = Find<MailSlot>();
+		Press(slot, "btn_receive");
+		Until(() => slot.m_uiReceiveDisable.activeSelf);
+		World.RunUntil(() => false, 30);	// nor later, through the lobby's reward loop
+		Assert.Null(PlayerInfo.Instance.GetInvenItem(Const.ItemCategory.kDeco, 2));
+		Assert.Equal(1, PlayerInfo.Instance.MailBoxCount);
+		lock (a) {
+			Assert.Single(a.Mails);
+			Assert.Null(a.GetItem(Const.ItemCategory.kDeco, 2));
+		}
+	}
+
+	[Fact]
+	public void AcceptingAFriendRequestMakesTheUserAFriend()
+	{
+		Account a = null;
+		EnterLobby(x => { a = x; x.Users.Add(new User { Key = "200002", Nickname = "Bora", Status = FriendStatus.kRequestFriend }); });
+		Prefab<FriendRequestPopup>("Prefabs/Popup/friend_request");
+		Prefab<FriendRequestSlot>("Prefabs/Slot/friend_request");
+		Assert.Equal(1, PlayerInfo.Instance.FriendRequestCount);
+
+		Press(Find<LobbyMain>(), "Bt_Friends");
+		FriendRequestPopup popup = Find<FriendRequestPopup>();
+		Until(() => popup.m_uiGuest.m_slotList.Count > 0);
+		Press(popup, "Bt_request_on");	// the popup opens on the guests' tab: the requester is one
+		Press(Find<FriendRequestSlot>(), "btn_accept");
+		Until(() => PlayerInfo.Instance.FriendRequestCount == 0);
+		Press(Find<FriendRequestPopup>(), "Bt_Close");
+		Until(() => FriendInfo.Instance.GetFriend("200002").Status == FriendStatus.kFriend);
+		lock (a)
+			Assert.Equal(FriendStatus.kFriend, a.GetUser("200002").Status);
+	}
+
+	// The fruit point screen's send button for fruit 1 opens the popup (LobbyFruitPoint.OnSendFruit); "send all"
+	// gives each friend whose today's fruit it is ten of them.
+	static FriendSendFruitPopup OpenSendFruit()
+	{
+		ColorManager.Instance.m_fruitColor = new Color[7];	// the main scene's table of the 7 fruit colours
+		Prefab<FriendSendFruitPopup>("Prefabs/Popup/friend_sendfruit");
+		Prefab<FriendSendFruitSlot>("Prefabs/Slot/friend_sendfruit");
+		FriendSendFruitPopup popup = PopupManager.Instance.AddPopup("friend_sendfruit").GetComponent<FriendSendFruitPopup>();
+		popup.Init(1, PlayerInfo.Instance.GetFruitAmount(0), false);
+		return popup;
+	}
+
+	// Two friends on the platform and on the server, whose today's fruit is fruit 1.
+	static void TwoFriends(Account a)
+	{
+		Friends.Instance.RequestAddFriend(200002, () => { }, null);
+		Friends.Instance.RequestAddFriend(200003, () => { }, null);
+		a.Fruit[0] = 25;
+		a.Users.Add(new User { Key = "200002", Nickname = "Bora", Status = FriendStatus.kFriend, TodayFruit = 1 });
+		a.Users.Add(new User { Key = "200003", Nickname = "Dori", Status = FriendStatus.kFriend, TodayFruit = 1 });
+	}
+
+	[Fact]
+	public void SendingFruitToFriendsTakesTenEachAndEarnsFruitPoints()
+	{
+		Account a = null;
+		EnterLobby(x => { a = x; TwoFriends(x); });
+		int point = PlayerInfo.Instance.FruitPoint;
+
+		Press(OpenSendFruit(), "Bt_SendAll");
+		Until(() => PlayerInfo.Instance.GetFruitAmount(0) == 5);
+		Assert.Equal(point + 2 * GameData.kSendFruitPoint, PlayerInfo.Instance.FruitPoint);
+		Assert.False(FriendInfo.Instance.GetFriend("200002").SendFruitTimeOn);
+		lock (a) {
+			Assert.Equal(5, a.Fruit[0]);
+			Assert.Equal(point + 2 * GameData.kSendFruitPoint, a.FruitPoint);
+			Assert.Equal(3, a.GetUser("200003").FriendShip);
+		}
+	}
+
+	// The server no longer holds the fruit the lobby counted (spent on another device): its code 61 is shown and the
+	// lobby takes the counts again from the server.
+	[Fact]
+	public void FruitTheServerNoLongerHoldsIsNotSentAndTheCountsAreReloaded()
+	{
+		Account a = null;
+		EnterLobby(x => { a = x; TwoFriends(x); });
+		lock (a)
+			a.Fruit[0] = 8;
+		int sent = FriendInfo.Instance.GetFriend("200002").SendFruitTime;
+
+		Press(OpenSendFruit(), "Bt_SendAll");
+		Until(() => PlayerInfo.Instance.GetFruitAmount(0) == 8);
+		Assert.Equal(string.Format(ResourceManager.Instance.GetString("err_errormsg_61"), 61), PopupManager.Instance.m_uiNotice.m_LbMessage.text);
+		Assert.Equal(sent, FriendInfo.Instance.GetFriend("200002").SendFruitTime);
+		lock (a)
+			Assert.Equal(0, a.GetUser("200002").FriendShip);
+	}
+
+	// Event mission 3 of MissionInfo.xml (a game of 10000 points) was reached in the last game: on entering the lobby
+	// the mission is completed and its reward shown and added, here and on the server.
+	[Fact]
+	public void AReachedMissionIsCompletedAndGrantsItsReward()
+	{
+		Account a = null;
+		EnterLobby(x => { a = x; x.Gold = 1000; x.GetMission(3, 0).Param = 10000; });
+		MissionContent content = ResourceManager.Instance.GetMissionContent(3, 0);
+		Assert.Equal((int)Const.ItemCategory.kGold, content.RewardCategory);
+
+		Until(() => PlayerInfo.Instance.Gold == 1000 + content.RewardAmount);
+		Assert.True(MissionManager.Instance.GetMissionCategoryDataById(3).UserData[0].Complete);
+		Assert.True(PopupManager.Instance.IsActivePopup("rewarditem"));
+		lock (a) {
+			Assert.True(a.GetMission(3, 0).Complete);
+			Assert.Equal(1000 + content.RewardAmount, a.Gold);
+		}
+	}
+}
