@@ -11,10 +11,25 @@ public static class Host {
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
 		GameServer server = GameServer.Start();
 		Engine.onLoadLevel = Scenes.Load;
+		Engine.onLoadPrefab = Prefabs.Fill;
 		Scenes.Load(0);
-		for (int i = 0; i < frames && !Engine.quit; i++) Engine.RunFrame();
+		for (int i = 0; i < frames && !Engine.quit; i++) { Engine.RunFrame(); Watch(); }
 		Console.WriteLine("[Host] stopped after " + Time.frameCount + " frames" + (Engine.quit ? " (quit)" : ""));
 		server.Stop();
+	}
+
+	static string s_scene = "";
+	static HashSet<Popup> s_popups = new HashSet<Popup>();
+
+	// What a player would see change: the scene SceneManager shows and each popup shown.
+	static void Watch() {
+		UnityEngine.Object scene = UnityEngine.Object.FindObjectOfType(typeof(Scene));
+		string name = scene != null ? scene.GetType().Name : "";
+		if (name != s_scene && name != "") Console.WriteLine("[Host] scene " + name);
+		s_scene = name;
+		HashSet<Popup> shown = new HashSet<Popup>(Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(Popup)), o => (Popup)o));
+		foreach (Popup p in shown) if (!s_popups.Contains(p)) Console.WriteLine("[Host] popup " + p.GetType().Name);
+		s_popups = shown;
 	}
 }
 
@@ -39,6 +54,7 @@ public static class Scenes {
 				((NetworkManager)c).m_marketCode = MarketCode.GOOGLE;	// the market Splash names too
 			}
 			if (c is ExLocalization) ((ExLocalization)c).m_LanguageTextAssets = Array.ConvertAll(kLanguageFiles, n => (TextAsset)Resources.Load("Xml/" + n, typeof(TextAsset)));
+			Prefabs.FillScene(c);
 			FillBlanks(c);
 		}
 		root.SetActive(true);
@@ -65,7 +81,7 @@ public static class Scenes {
 			}
 	}
 
-	static object Blank(Component owner, string name, Type type, int depth) {
+	internal static object Blank(Component owner, string name, Type type, int depth) {
 		if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
 		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
 		if (type == typeof(GameObject) || type == typeof(Transform) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)) {

@@ -12,6 +12,7 @@ namespace UnityEngine {
 public static class Engine {
 	public static float frameStep = 1f / 30f;
 	public static Action<int> onLoadLevel;
+	public static Func<string, GameObject, bool> onLoadPrefab;	// fills a prefab the scripts load; false: unknown path
 	public static bool quit;
 
 	internal static List<GameObject> s_objects = new List<GameObject>();

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: Resources and TextAsset. Text files come from the Resources folder of the build
-// output; any other asset loads as a blank placeholder of the asked type.
+// output; a prefab gets its contents from the host (Engine.onLoadPrefab); any other asset loads as a blank placeholder
+// of the asked type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,8 +26,11 @@ public static class Resources {
 		if (file != null && type.IsAssignableFrom(typeof(TextAsset))) {
 			o = new TextAsset { name = Path.GetFileName(path), m_bytes = File.ReadAllBytes(file) };
 		} else {
-			if (s_logged.Add(path)) Debug.Log("[Resources] placeholder for " + path);
 			o = Placeholder(Path.GetFileName(path), type == typeof(Object) ? typeof(GameObject) : type);
+			GameObject go = o is Component ? ((Component)o).gameObject : o as GameObject;
+			s_cache[key] = o;
+			if (!(go != null && Engine.onLoadPrefab != null && Engine.onLoadPrefab(path, go)) && s_logged.Add(path))
+				Debug.Log("[Resources] placeholder for " + path);
 		}
 		s_cache[key] = o;
 		return o;

@@ -221,8 +221,8 @@ public class GameTests
 
 	const string kUserKey = "123456";	// the guest key the platform stand-in derives from the device id below
 
-	// The lobby as the program reaches it: the login scene and the lobby scene that SceneManager loads (their prefabs
-	// get the components they hold), signed in with the device id that makes kUserKey; world sets the server's account.
+	// The lobby as the program reaches it: the login scene and the lobby scene that SceneManager loads, signed in with
+	// the device id that makes kUserKey; world sets the server's account.
 	static void Lobby(Action<Account> world = null)
 	{
 		World.NewGame();
@@ -233,20 +233,6 @@ public class GameTests
 			if (world != null) world(a);
 		}
 		PlayerPrefs.SetString("DradevoDeviceID", "001e240" + new string('0', 25));
-		DressPrefabs();
-		// ShotManager's inspector: a shot (its sprite for each character level) for the ready screen's icon and the game.
-		Shot shot = Prefab<Shot>("Prefabs/Game/Shot");
-		shot.m_spriteMainLevel = new Sprite[8];
-		ShotParam param = new ShotParam { prefab = shot.gameObject };
-		ShotManager.Instance.m_paramCharacter = new ShotTypeParam[] { new ShotTypeParam { shotParam = new ShotParam[] { param } } };
-		ShotManager.Instance.m_paramPunch = new ShotTypeParam { shotParam = new ShotParam[] { param } };
-		Prefab<LoginScene>("Prefabs/Scene/LoginScene", typeof(UnityEngine.Object)).m_prefabUI = Prefab<LoginMain>("Prefabs/UI/LoginMain").gameObject;
-		LobbyScene lobby = Prefab<LobbyScene>("Prefabs/Scene/LobbyScene", typeof(UnityEngine.Object));
-		lobby.m_prefabMyInfo = Prefab<LobbyMyInfo>("Prefabs/UI/LobbyMyInfo").gameObject;
-		lobby.m_prefabMain = Prefab<LobbyMain>("Prefabs/UI/LobbyMain").gameObject;
-		lobby.m_prefabReadyCharacter = Prefab<LobbyReady>("Prefabs/UI/LobbyReady").gameObject;
-		lobby.m_prefabShop = Prefab<LobbyShop>("Prefabs/UI/LobbyShop").gameObject;
-		lobby.m_prefabFruitPoint = Prefab<LobbyFruitPoint>("Prefabs/UI/LobbyFruitPoint").gameObject;
 		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene() && SceneManager.Instance.GetLobbyScene().LobbyWait), World.Log.ToString());
 	}
 
@@ -255,21 +241,12 @@ public class GameTests
 		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 	}
 
-	// The ready screen's start, and the boost item popup it opens (its prefab: the popup, its four slots, the random box's).
+	// The lobby's ready button, the ready screen's start, and the boost item popup it opens.
 	static SelectBoostItemPopup OpenBoostItems()
 	{
-		GameObject prefab = (GameObject)Resources.Load(ResourceManager.Instance.GetPopupInfo("selectboostitem").Path, typeof(GameObject));
-		prefab.AddComponent<AudioSource>();
-		SelectBoostItemPopup popup = prefab.AddComponent<SelectBoostItemPopup>();
-		popup.m_boostItemSlot = new BoostItemSlot[4];
-		popup.m_uiDescription = new GameObject[4];
-		for (int i = 0; i < 4; i++) {
-			popup.m_boostItemSlot[i] = Put<BoostItemSlot>(Child(popup.transform, "Slot" + i), s => s.m_popup = popup);
-			popup.m_uiDescription[i] = Child(popup.transform, "Description" + i);
-		}
-		popup.m_uiRandomBoxSlot = Put<RandomBoxSlot>(Child(popup.transform, "RandomBox"), s => s.m_popup = popup);
-		Scenes.FillBlanks(popup);
-		Find<LobbyReady>().SendMessage("OnBtMessage", new GameObject("Bt_Start"));
+		if (Find<LobbyReady>() == null)
+			LobbyTests.Press(LobbyTests.Find<LobbyMain>(), "Bt_Ready");
+		LobbyTests.Find<LobbyReady>().SendMessage("OnBtMessage", new GameObject("Bt_Start"));
 		SelectBoostItemPopup shown = Find<SelectBoostItemPopup>();
 		Assert.NotNull(shown);
 		return shown;
@@ -284,11 +261,6 @@ public class GameTests
 		}
 		GameResultInfo.Instance.Reset();
 		GameResultInfo.Instance.SetResult(point, gold, exp, 0, 0);
-		GameResultScene scene = Prefab<GameResultScene>("Prefabs/Scene/GameResultScene", typeof(UnityEngine.Object));
-		scene.m_prefabMain = Prefab<GameResultMain>("Prefabs/UI/GameResultMain").gameObject;
-		scene.m_prefabFront = Prefab<GameResultFront>("Prefabs/UI/GameResultFront").gameObject;
-		Prefab<LevelUpPopup>(ResourceManager.Instance.GetPopupInfo("levelup").Path);
-		Prefab<RankUpPopup>(ResourceManager.Instance.GetPopupInfo("rankup").Path);
 		SceneManager.Instance.SetNextScene(Const.SceneType.kGameResultScene);
 		Assert.True(World.RunUntil(() => Find<GameResultMain>() != null, 300), World.Log.ToString());
 	}
@@ -301,101 +273,9 @@ public class GameTests
 	// The ready screen's start to the game scene that SceneManager loads, playing.
 	static GameScene StartGame()
 	{
-		GameScenePrefab();
 		SelectBoostItemPopup popup = OpenBoostItems();
 		popup.SendMessage("OnBtMessage", new GameObject("Bt_Start"));
 		Assert.True(World.RunUntil(() => SceneManager.Instance.GetGameScene() != null && SceneManager.Instance.GetGameScene().IsPlaying, 300), World.Log.ToString());
 		return SceneManager.Instance.GetGameScene();
-	}
-
-	// The blank prefab the engine stand-in gives for path, holding T (and the AudioSource the scripts play through).
-	static T Prefab<T>(string path, Type asked = null) where T : Component
-	{
-		GameObject prefab = (GameObject)Resources.Load(path, asked ?? typeof(GameObject));
-		return Put<T>(prefab);
-	}
-
-	// The game's prefabs that its tables name hold their component (a box's by its category), with what it reads.
-	static void DressPrefabs()
-	{
-		Dictionary<string, Type> boxes = new Dictionary<string, Type> { { "treasurebox", typeof(TreasureBox) },
-			{ "friendbox", typeof(FriendBox) }, { "missilebox", typeof(MissileBox) }, { "potionbox", typeof(PotionBox) }, { "cloud", typeof(Cloud) } };
-		Dress("GameItemInfo", "prefab", n => typeof(Item));
-		Dress("EnemyInfo", "prefab", n => typeof(Enemy));
-		Dress("EffectInfo", "prefab", n => typeof(EffectObject));
-		Dress("BoxInfo", "prefab", n => boxes[n.Attributes["category"].Value]);
-		Dress("MissionInfo", "gameuiprefab", n => typeof(EventGameUI));
-		Component box = ((GameObject)Resources.Load("Prefabs/Game/Box/treasureBox", typeof(GameObject))).GetComponent<TreasureBox>();
-		typeof(TreasureBox).GetField("m_sprite", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(box, new Sprite[1]);
-	}
-
-	static void Dress(string table, string attribute, Func<XmlNode, Type> type)
-	{
-		foreach (XmlNode n in HelpXml.LoadInResource("Xml/" + table).SelectNodes("//*[@" + attribute + "]")) {
-			GameObject p = (GameObject)Resources.Load(n.Attributes[attribute].Value, typeof(GameObject));
-			Type t = type(n);
-			if (p.GetComponent(t.Name) == null)
-				Scenes.FillBlanks((Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(t).Invoke(p, null));
-		}
-	}
-
-	// The game scene's prefab as SceneManager loads it, with what its inspector holds.
-	static GameScene GameScenePrefab()
-	{
-		GameScene g = Prefab<GameScene>("Prefabs/Scene/GameScene", typeof(UnityEngine.Object));
-		Transform t = g.transform;
-		foreach (string name in new string[] { "Player", "Friend" }) {
-			Player p = Prefab<Player>("Prefabs/Game/" + name);
-			p.enabled = name == "Player";
-			Put<Friend>(p.gameObject).enabled = name == "Friend";
-			if (name == "Player") g.m_playerPrefab = p.gameObject; else g.m_friendPrefab = p.gameObject;
-		}
-		g.m_friendPrefab.SetActive(false);
-		g.m_modeStrategy[(int)Const.ModeType.kNormal] = Put<ModeStrategyNormal>(Child(t, "Normal"));
-		g.m_modeStrategy[(int)Const.ModeType.kFever] = Put<ModeStrategyFever>(Child(t, "Fever"));
-		g.m_modeStrategy[(int)Const.ModeType.kBonus] = Put<ModeStrategyBonus>(Child(t, "Bonus"));
-		g.m_modeStrategy[(int)Const.ModeType.kBonusShort] = Put<ModeStrategyBonus>(Child(t, "BonusShort"));
-		g.m_modeStrategy[(int)Const.ModeType.kGuide] = Put<ModeStrategyGuide>(Child(t, "Guide"));
-		g.m_modeStrategy[(int)Const.ModeType.kRushMode] = Put<ModeStrategyRushMode>(Child(t, "RushMode"));
-		g.m_modeStrategy[(int)Const.ModeType.kBonus].m_modeTime = 3f;
-		g.m_modeStrategy[(int)Const.ModeType.kBonusShort].m_modeTime = 1f;
-		g.m_manager.m_dropItem = Put<DropItemManager>(Child(t, "DropItem"));
-		g.m_manager.m_enemy = Put<EnemyManager>(Child(t, "Enemy"));
-		g.m_manager.m_skill = Put<SkillManager>(Child(t, "Skill"));
-		g.m_gameEffect = new GameEffectUI[(int)GameScene.GameEffectType.kMax];
-		for (int i = 0; i < g.m_gameEffect.Length; i++) {
-			GameObject e = Prefab<EffectText>("Prefabs/Game/Effect" + i).gameObject;
-			g.m_gameEffect[i] = new GameEffectUI { m_prefab = e, m_uiParent = Child(t, "Effects"), m_max = 2 };
-		}
-		for (int i = 0; i < g.m_bonus.m_uiFruit.Length; i++) {
-			GameObject f = Child(t, "Fruit" + i);
-			g.m_bonus.m_uiFruit[i] = Put<UISprite>(f);
-			Put<TweenController>(f);
-		}
-		g.m_gameText.m_uiGold = new UILabel[] { Put<UILabel>(Child(t, "Gold")) };
-		g.m_gameText.m_uiGamePoint = new UILabel[] { Put<UILabel>(Child(t, "Point")) };
-		g.m_gameText.m_uiDistance = new UILabel[] { Put<UILabel>(Child(t, "Distance")) };
-		g.m_prefabEnemyWaveWarning = Prefab<TweenController>("Prefabs/Game/Warning").gameObject;
-		g.m_prefabEnemyWaveSiren = Prefab<TweenController>("Prefabs/Game/Siren").gameObject;
-		return g;
-	}
-
-	static GameObject Child(Transform parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		return go;
-	}
-
-	// T added to go (with the AudioSource the scripts play through); refs, the references inside its prefab, before
-	// the blank ones.
-	static T Put<T>(GameObject go, Action<T> refs = null) where T : Component
-	{
-		if (go.GetComponent<AudioSource>() == null)
-			go.AddComponent<AudioSource>();
-		T c = go.AddComponent<T>();
-		if (refs != null) refs(c);
-		Scenes.FillBlanks(c);
-		return c;
 	}
 }

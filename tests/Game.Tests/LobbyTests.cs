@@ -7,22 +7,8 @@ using Xunit;
 // reward loop, against the server stand-in; then the error paths they rest on.
 public class LobbyTests
 {
-	// A prefab the project doesn't hold: the blank one the engine stand-in gives for path (asked as GameObject, or as
-	// the type SceneManager asks) gets T with its inspector fields filled, active or not as the prefab is saved.
-	internal static T Prefab<T>(string path, bool active = true, Type asked = null) where T : Component
-	{
-		GameObject prefab = (GameObject)Resources.Load(path, asked ?? typeof(GameObject));
-		if (prefab.GetComponent<T>() != null)
-			return prefab.GetComponent<T>();
-		T c = prefab.AddComponent<T>();
-		Scenes.FillBlanks(c);
-		prefab.SetActive(active);
-		return c;
-	}
-
 	// The login as SceneManager runs it (LoginScene, the platform's guest key "123456" of the device id below) and the
 	// lobby it moves to, once its main loop runs. world sets the server's account first (today's login gift is taken).
-	// The lobby prefab holds its sub-scenes, saved inactive until shown, and the lobby's reward popup.
 	internal static LobbyScene EnterLobby(Action<Account> world = null)
 	{
 		World.NewGame();
@@ -34,15 +20,6 @@ public class LobbyTests
 				world(a);
 		}
 		PlayerPrefs.SetString("DradevoDeviceID", "001e240" + new string('0', 25));
-		Prefab<LoginScene>("Prefabs/Scene/LoginScene", true, typeof(UnityEngine.Object)).m_prefabUI = Prefab<LoginMain>("Prefabs/UI/LoginMain").gameObject;
-		LobbyScene lobby = Prefab<LobbyScene>("Prefabs/Scene/LobbyScene", true, typeof(UnityEngine.Object));
-		lobby.gameObject.AddComponent<AudioSource>();
-		lobby.m_prefabMyInfo = Prefab<LobbyMyInfo>("Prefabs/UI/LobbyMyInfo", false).gameObject;
-		lobby.m_prefabMain = Prefab<LobbyMain>("Prefabs/UI/LobbyMain", false).gameObject;
-		lobby.m_prefabReadyCharacter = Prefab<LobbyReady>("Prefabs/UI/LobbyReady", false).gameObject;
-		lobby.m_prefabShop = Prefab<LobbyShop>("Prefabs/UI/LobbyShop", false).gameObject;
-		lobby.m_prefabFruitPoint = Prefab<LobbyFruitPoint>("Prefabs/UI/LobbyFruitPoint", false).gameObject;
-		Prefab<RewardItemPopup>("Prefabs/Popup/rewarditem");
 		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene() && SceneManager.Instance.GetLobbyScene().LobbyWait), World.Log.ToString());
 		return SceneManager.Instance.GetLobbyScene();
 	}
@@ -70,8 +47,6 @@ public class LobbyTests
 	{
 		Account a = null;
 		EnterLobby(x => { a = x; x.Gold = 1000; x.AddMail(GameData.kMailGift, GameData.kMsgReward, string.Empty, (int)Const.ItemCategory.kGold, 0, 1, 500); });
-		Prefab<MailBoxPopup>("Prefabs/Popup/mailbox");
-		Prefab<MailSlot>("Prefabs/Slot/mail");
 		Assert.Equal(1, PlayerInfo.Instance.MailBoxCount);
 
 		Press(Find<LobbyMain>(), "Bt_Mail");
@@ -95,8 +70,6 @@ public class LobbyTests
 			x.Items(Const.ItemCategory.kDeco)[1] = new OwnedItem { Id = 1 };
 			x.AddMail(GameData.kMailGift, GameData.kMsgReward, string.Empty, (int)Const.ItemCategory.kDeco, 2, 1, 1);
 		});
-		Prefab<MailBoxPopup>("Prefabs/Popup/mailbox");
-		Prefab<MailSlot>("Prefabs/Slot/mail");
 
 		Press(Find<LobbyMain>(), "Bt_Mail");
 		MailSlot slot = Find<MailSlot>();
@@ -116,8 +89,6 @@ public class LobbyTests
 	{
 		Account a = null;
 		EnterLobby(x => { a = x; x.Users.Add(new User { Key = "200002", Nickname = "Bora", Status = FriendStatus.kRequestFriend }); });
-		Prefab<FriendRequestPopup>("Prefabs/Popup/friend_request");
-		Prefab<FriendRequestSlot>("Prefabs/Slot/friend_request");
 		Assert.Equal(1, PlayerInfo.Instance.FriendRequestCount);
 
 		Press(Find<LobbyMain>(), "Bt_Friends");
@@ -136,9 +107,6 @@ public class LobbyTests
 	// gives each friend whose today's fruit it is ten of them.
 	static FriendSendFruitPopup OpenSendFruit()
 	{
-		ColorManager.Instance.m_fruitColor = new Color[7];	// the main scene's table of the 7 fruit colours
-		Prefab<FriendSendFruitPopup>("Prefabs/Popup/friend_sendfruit");
-		Prefab<FriendSendFruitSlot>("Prefabs/Slot/friend_sendfruit");
 		FriendSendFruitPopup popup = PopupManager.Instance.AddPopup("friend_sendfruit").GetComponent<FriendSendFruitPopup>();
 		popup.Init(1, PlayerInfo.Instance.GetFruitAmount(0), false);
 		return popup;

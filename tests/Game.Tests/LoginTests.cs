@@ -125,17 +125,11 @@ public class LoginTests
 			World.Server.Account.Join(kUserKey, "Momo");
 	}
 
-	// The login scene as SceneManager loads it. The project doesn't hold its prefab, so the blank one the engine
-	// stand-in gives for "Prefabs/Scene/LoginScene" gets what the prefab holds: LoginScene, its inspector fields
-	// and the UI prefab it instantiates (LoginMain). The device id makes the platform's guest key kUserKey.
+	// The login scene as SceneManager loads it, as the host serves its prefab. The device id makes the platform's
+	// guest key kUserKey.
 	static void StartLogin()
 	{
 		PlayerPrefs.SetString("DradevoDeviceID", "001e240" + new string('0', 25));
-		GameObject prefab = (GameObject)Resources.Load("Prefabs/Scene/LoginScene", typeof(UnityEngine.Object));
-		LoginScene login = prefab.AddComponent<LoginScene>();
-		login.m_prefabUI = (GameObject)Resources.Load("Prefabs/UI/LoginMain", typeof(UnityEngine.Object));
-		Scenes.FillBlanks(login.m_prefabUI.AddComponent<LoginMain>());
-		Scenes.FillBlanks(login);
 		Engine.RunFrame();
 		Assert.NotNull(SceneManager.Instance.GetLoginScene());
 	}

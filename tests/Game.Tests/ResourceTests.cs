@@ -12,11 +12,6 @@ public class ResourceTests
 	public ResourceTests()
 	{
 		World.NewGame();	// the main scene: ExLocalization picks the language whose string table kStringInfo reads
-		GivePrefabs<Item>("Xml/GameItemInfo", "gameitem");
-		GivePrefabs<Enemy>("Xml/EnemyInfo", "enemy");
-		GivePrefabs<Box>("Xml/BoxInfo", "box");
-		GivePrefabs<EffectObject>("Xml/EffectInfo", "effect");
-		GivePrefabs<Pet>("Xml/PetInfo", "pet/game");
 		for (ResourceManager.ResourceType t = 0; t < ResourceManager.ResourceType.kMax; t++) Rm.Load(t);
 	}
 
@@ -188,20 +183,5 @@ public class ResourceTests
 	static string[] Drops(string enemy, int distance, int addPercent)
 	{
 		return Enumerable.Range(0, 400).Select(i => Rm.GetRandomEnemyGameItem(enemy, distance, addPercent)).ToArray();
-	}
-
-	// Prefabs are engine assets the project does not hold: Resources answers a blank object, cached per path, which the
-	// loaders ask for the component they are. Give each that script (the subclass named like the row, if there is one:
-	// a box's, the bomb enemy's) with blank inspector objects, as the scene's components get them.
-	static void GivePrefabs<T>(string xml, string rows) where T : Component
-	{
-		foreach (XmlNode row in HelpXml.LoadInResource(xml).DocumentElement.SelectNodes(rows)) {
-			GameObject prefab = (GameObject)Resources.Load(row.Attributes["prefab"].Value, typeof(GameObject));
-			if (prefab.GetComponent<T>() != null) continue;
-			string name = row.GetAttrValue("name");
-			System.Type type = name == "" ? null : typeof(T).Assembly.GetType(name, false, true);
-			if (type == null || !typeof(T).IsAssignableFrom(type)) type = typeof(T);
-			Scenes.FillBlanks((Component)typeof(GameObject).GetMethod("AddComponent", System.Type.EmptyTypes).MakeGenericMethod(type).Invoke(prefab, null));
-		}
 	}
 }

@@ -9,8 +9,6 @@ public class ShopTests
 	// Lobby > Shop > the category's tab > the item's slot: its info popup (the slot's button calls ShowDetailPopup).
 	static ItemInfoPopup OpenItem(string tab, Const.ItemCategory category, int itemId)
 	{
-		LobbyTests.Prefab<ShopSlotNormal>("Prefabs/Slot/shopslot_normal");
-		LobbyTests.Prefab<ItemInfoPopup>("Prefabs/Popup/iteminfo");
 		if (!SceneManager.Instance.GetLobbyScene().IsSubScene(LobbyScene.LobbySubScene.kShop)) {
 			LobbyTests.Press(LobbyTests.Find<LobbyMain>(), "Bt_Shop");
 			LobbyTests.Until(() => ExperienceItemInfo.Instance.IsInitList());	// the shop's first list is asked for

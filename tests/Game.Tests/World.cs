@@ -30,6 +30,7 @@ public static class World
 		typeof(ResourceManager).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(Friends).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);	// the platform's friend list
 		Engine.onLoadLevel = Scenes.Load;
+		Engine.onLoadPrefab = Prefabs.Fill;
 		Scenes.Load(1);
 	}
 
