@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.OurUtils;
+using UnityEngine;
 
 namespace GooglePlayGames
 {
@@ -17,6 +18,12 @@ namespace GooglePlayGames
 		private long mScore = 0;
 		private Dictionary<string, Achievement> mAchievements = new Dictionary<string, Achievement>();
 		private Dictionary<string, long> mScores = new Dictionary<string, long>();
+
+		// The plug-in's Java side of Google's event quests, which PlayGameEventQuestManager takes by its class name.
+		static PlayGamesPlatform()
+		{
+			AndroidJavaClass.plugins[".GoogleplayEventQuest"] = () => new EventQuestBridge();
+		}
 
 		public static bool DebugLogEnabled
 		{
@@ -155,4 +162,16 @@ namespace GooglePlayGames.OurUtils
 namespace PgEventEnums
 {
 	public enum QuestState { kUpcoming = 1, kOpen, kAccepted, kCompleted, kExpired, kFailed }
+}
+
+namespace GooglePlayGames
+{
+	// Signed in with the player; no quest is offered, so loading and showing them give nothing.
+	class EventQuestBridge : AndroidJavaObject
+	{
+		protected override object Answer(string methodName, object[] args)
+		{
+			return methodName == "isSignedIn" ? (object)PlayGamesPlatform.Instance.IsAuthenticated() : null;
+		}
+	}
 }

@@ -72,7 +72,7 @@ public static class Scenes {
 	static void FillBlanks(Component c, int depth) { FillBlanks(c, c, depth); }
 
 	// o is the component or a [Serializable] object it holds; blank objects go under the component.
-	static void FillBlanks(object o, Component c, int depth) {
+	internal static void FillBlanks(object o, Component c, int depth) {
 		for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(o) != null) continue;

@@ -49,33 +49,39 @@ public static class Prefabs {
 		{ "Prefabs/UI/GameResultMain", p => Put<GameResultMain>(p) },
 		{ "Prefabs/UI/GameResultFront", p => Put<GameResultFront>(p) },
 		{ "Prefabs/Popup/option", p => Put<OptionPopup>(p, o => { o.m_uiControlLevelOn = Many<GameObject>(o, "LevelOn", 3); o.m_uiControlLevelOff = Many<GameObject>(o, "LevelOff", 3); }) },
+		{ "Prefabs/Popup/cashshop", p => Put<CashShopPopup>(p, s => s.m_shopSlot = Slots<CashShopSlot>(s, 6)) },
+		{ "Prefabs/Popup/goldshop", p => Put<GoldShopPopup>(p, s => s.m_shopSlot = Slots<CashShopSlot>(s, 6)) },
+		{ "Prefabs/Popup/heartshop", p => Put<HeartShopPopup>(p, s => s.m_shopSlot = Slots<CashShopSlot>(s, 6)) },
+		{ "Prefabs/Popup/presentcashshop", p => Put<PresentCashShopPopup>(p, s => s.m_shopSlot = Slots<CashShopSlot>(s, 6)) },
+		{ "Prefabs/Popup/onechanceshop", p => Put<OneChanceShopPopup>(p, s => s.m_shopSlot = Slots<ChanceShopSlot>(s, 3)) },
+		{ "Prefabs/Popup/fruitpoint_openbox", p => Put<FruitPointOpenBox>(p, s => s.m_uiSelect = Slots<FruitPointOpenSelect>(s, 5)) },
+		{ "Prefabs/Popup/guide", p => Put<GuidePopup>(p, g => {
+			g.m_uiCover = Many<GameObject>(g, "Cover", 40);
+			g.m_uiItemIcon = Many<GameObject>(g, "ItemIcon", 20);
+			g.m_uiCharacterIcon = Many<GameObject>(g, "CharacterIcon", 10);
+		}) },
 		{ "Prefabs/Popup/selectboostitem", p => { p.AddComponent<AudioSource>(); Put<SelectBoostItemPopup>(p, s => {
-			s.m_boostItemSlot = Many<BoostItemSlot>(s, "Slot", 4);
-			foreach (BoostItemSlot slot in s.m_boostItemSlot) slot.m_popup = s;
+			s.m_boostItemSlot = Many<BoostItemSlot>(s, "Slot", 4, b => b.m_popup = s);
 			s.m_uiDescription = Many<GameObject>(s, "Description", 4);
-			s.m_uiRandomBoxSlot = Many<RandomBoxSlot>(s, "RandomBox", 1)[0];
-			s.m_uiRandomBoxSlot.m_popup = s;
+			s.m_uiRandomBoxSlot = Many<RandomBoxSlot>(s, "RandomBox", 1, b => b.m_popup = s)[0];
 		}); } },
 	};
 
 	// Popups and slots (Xml/PopupInfo.xml, Xml/SlotInfo.xml): the script each prefab holds, by its name there.
 	static readonly Dictionary<string, Type> kScripts = new Dictionary<string, Type> {
-		{ "Popup/achievement", typeof(AchievementPopup) }, { "Popup/cashshop", typeof(CashShopPopup) },
-		{ "Popup/dailypresent", typeof(DailyPresentPopup) }, { "Popup/decoinvenextend", typeof(DecoInvenExtendPopup) },
-		{ "Popup/decolistpopup", typeof(DecoListPopup) }, { "Popup/friend_escapeguest", typeof(FriendEscapeGuestPopup) },
-		{ "Popup/friend_info", typeof(FriendInfoPopup) }, { "Popup/friend_presentcash", typeof(FriendPresentCashPopup) },
-		{ "Popup/friend_request", typeof(FriendRequestPopup) }, { "Popup/friend_search", typeof(FriendSearchPopup) },
-		{ "Popup/friend_sendfruit", typeof(FriendSendFruitPopup) }, { "Popup/goldshop", typeof(GoldShopPopup) },
-		{ "Popup/guide", typeof(GuidePopup) }, { "Popup/heartshop", typeof(HeartShopPopup) },
+		{ "Popup/achievement", typeof(AchievementPopup) }, { "Popup/dailypresent", typeof(DailyPresentPopup) },
+		{ "Popup/decoinvenextend", typeof(DecoInvenExtendPopup) }, { "Popup/decolistpopup", typeof(DecoListPopup) },
+		{ "Popup/friend_escapeguest", typeof(FriendEscapeGuestPopup) }, { "Popup/friend_info", typeof(FriendInfoPopup) },
+		{ "Popup/friend_presentcash", typeof(FriendPresentCashPopup) }, { "Popup/friend_request", typeof(FriendRequestPopup) },
+		{ "Popup/friend_search", typeof(FriendSearchPopup) }, { "Popup/friend_sendfruit", typeof(FriendSendFruitPopup) },
 		{ "Popup/ingamepause", typeof(InGamePausePopup) }, { "Popup/iteminfo", typeof(ItemInfoPopup) },
 		{ "Popup/iteminfo02", typeof(ItemInfoPopup) }, { "Popup/iteminfodeco", typeof(ItemInfoDecoPopup) },
 		{ "Popup/language", typeof(LanguagePopup) }, { "Popup/levelup", typeof(LevelUpPopup) },
 		{ "Popup/mailbox", typeof(MailBoxPopup) }, { "Popup/nextreward", typeof(NextRewardPopup) },
-		{ "Popup/onechanceshop", typeof(OneChanceShopPopup) }, { "Popup/peteggopen", typeof(PetEggOpenPopup) },
-		{ "Popup/petlistpopup", typeof(PetListPopup) }, { "Popup/presentcashshop", typeof(PresentCashShopPopup) },
+		{ "Popup/peteggopen", typeof(PetEggOpenPopup) }, { "Popup/petlistpopup", typeof(PetListPopup) },
 		{ "Popup/rankup", typeof(RankUpPopup) }, { "Popup/rewarditem", typeof(RewardItemPopup) },
-		{ "Popup/todayfruit", typeof(TodayFruitPopup) }, { "Popup/fruitpoint_openbox", typeof(FruitPointOpenBox) },
-		{ "Popup/event_trygamepoint", typeof(EventTryGamePointPopup) }, { "Popup/event_collectitem", typeof(EventCollectItemPopup) },
+		{ "Popup/todayfruit", typeof(TodayFruitPopup) }, { "Popup/event_trygamepoint", typeof(EventTryGamePointPopup) },
+		{ "Popup/event_collectitem", typeof(EventCollectItemPopup) },
 		{ "Slot/achievement", typeof(AchievementSlot) }, { "Slot/dailyrank", typeof(DailyRankSlot) },
 		{ "Slot/decolist", typeof(DecoListSlot) }, { "Slot/event_trygamepoint", typeof(EventTryGamePointSlot) },
 		{ "Slot/event_collectitem", typeof(EventCollectItemSlot) }, { "Slot/friend_guestfriend", typeof(FriendGuestFriendSlot) },
@@ -236,10 +242,20 @@ public static class Prefabs {
 		return c;
 	}
 
-	// n blank children of owner, each a game object or holding T.
-	static T[] Many<T>(Component owner, string name, int n) where T : class {
+	// n children of owner, each a blank game object or holding T (refs set before its blanks are filled).
+	static T[] Many<T>(Component owner, string name, int n, Action<T> refs = null) where T : class {
 		T[] a = new T[n];
-		for (int i = 0; i < n; i++) a[i] = (T)Scenes.Blank(owner, name + i, typeof(T), 2);
+		for (int i = 0; i < n; i++) {
+			GameObject go = Child(owner.gameObject, name + i);
+			a[i] = typeof(T) == typeof(GameObject) ? go as T : (T)(object)Put(go, typeof(T), refs == null ? null : (Action<Component>)(c => refs(c as T)));
+		}
+		return a;
+	}
+
+	// n of a shop popup's slot rows, their widgets blank.
+	static T[] Slots<T>(Component owner, int n) where T : new() {
+		T[] a = new T[n];
+		for (int i = 0; i < n; i++) Scenes.FillBlanks(a[i] = new T(), owner, 1);
 		return a;
 	}
 

@@ -1,5 +1,6 @@
 // Replacement of the NGUI toolkit: UITweener and the tweens (position, scale, rotation, alpha, color) and SpringPanel.
-// They run in Update over the engine's frames (Time.deltaTime) and call their finish callbacks.
+// They run in Update over the engine's frames (Time.deltaTime, or the frame itself where they ignore the time scale) and
+// call their finish callbacks.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour {
@@ -11,6 +12,7 @@ public abstract class UITweener : MonoBehaviour {
 	public Style style = Style.Once;
 	public float delay = 0f;
 	public float duration = 1f;
+	public bool ignoreTimeScale = true;	// as NGUI's: a tween runs on while the game is paused (Time.timeScale 0)
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 	public OnFinished onFinished;
@@ -25,7 +27,7 @@ public abstract class UITweener : MonoBehaviour {
 	void Start() { Update(); }
 
 	void Update() {
-		float delta = Time.deltaTime;
+		float delta = ignoreTimeScale ? Engine.frameStep : Time.deltaTime;
 		if (!m_started) { m_started = true; m_wait = delay; delta = 0f; }
 		if (m_wait > 0f) { m_wait -= delta; if (m_wait > 0f) return; delta = -m_wait; m_wait = 0f; }
 

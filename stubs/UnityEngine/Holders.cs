@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: materials, textures, sprites, audio, animation, 2D physics, particles, asset bundles,
 // movies and the Android bridge, as plain holders of the members the scripts use.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine {
 
@@ -77,14 +78,22 @@ public static class Handheld {
 
 // No Android exists here: no class or activity is found, so what is asked of Java answers the default.
 public class AndroidJavaObject : IDisposable {
-	public void Call(string methodName, params object[] args) { }
-	public T Call<T>(string methodName, params object[] args) { return default(T); }
-	public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+	public void Call(string methodName, params object[] args) { Answer(methodName, args); }
+	public T Call<T>(string methodName, params object[] args) { object r = Answer(methodName, args); return r is T ? (T)r : default(T); }
+	public virtual T CallStatic<T>(string methodName, params object[] args) { return default(T); }
 	public T GetStatic<T>(string fieldName) { return default(T); }
 	public void Dispose() { }
+	protected virtual object Answer(string methodName, object[] args) { return null; }
 }
 public class AndroidJavaClass : AndroidJavaObject {
-	public AndroidJavaClass(string className) { }
+	// The Java classes that a plug-in's stand-in supplies, by the end of their name: the object their getInstance gives.
+	public static Dictionary<string, Func<AndroidJavaObject>> plugins = new Dictionary<string, Func<AndroidJavaObject>>();
+	Func<AndroidJavaObject> m_instance;
+	public AndroidJavaClass(string className) { foreach (KeyValuePair<string, Func<AndroidJavaObject>> p in plugins) if (className.EndsWith(p.Key)) m_instance = p.Value; }
+	public override T CallStatic<T>(string methodName, params object[] args) {
+		object r = methodName == "getInstance" && m_instance != null ? m_instance() : null;
+		return r is T ? (T)r : default(T);
+	}
 }
 }
 

@@ -126,6 +126,22 @@ public class GameTests
 		Assert.True(game.Distance > distance);
 	}
 
+	// The pause button stops the game under the pause popup; "continue" plays the count-down, whose end resumes it.
+	[Fact]
+	public void ContinueAfterAPauseResumesTheGameAtTheCountDownsEnd()
+	{
+		Lobby();
+		GameScene game = StartGame();
+		game.SendMessage("OnBtPause");
+		float distance = game.Distance;
+		World.RunUntil(() => false, 10);
+		Assert.Equal(distance, game.Distance);
+		Find<InGamePausePopup>().OnBtMessage(new GameObject("Bt_continue"));
+		Assert.True(World.RunUntil(() => game.Distance > distance, 150), World.Log.ToString());
+		Assert.Equal(1f, Time.timeScale);
+		Assert.DoesNotContain("[Exception]", World.Log.ToString());
+	}
+
 	// The day's events (get_event, asked while the game loads): an event enemy's probability puts it in the enemy
 	// waves, an event item's replaces the item's drop probability.
 	[Fact]

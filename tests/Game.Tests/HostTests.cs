@@ -1,7 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// The start: scene 0 as the Host loads it, whose Splash moves on to scene 1, where the main scene's managers run.
+// The start: scene 0 as the Host loads it, whose Splash moves on to scene 1, where the main scene's managers run and
+// the login screen the host serves goes on, for a device the server doesn't know, to the nickname popup.
 public class HostTests
 {
 	[Fact]
@@ -19,5 +20,6 @@ public class HostTests
 		Assert.True(PopupManager.Instance != null && DradevoManager.Instance != null);
 		Engine.RunFrame();
 		Assert.True(SceneManager.Instance.IsScene(Const.SceneType.kLoginScene));
+		Assert.True(World.RunUntil(() => PopupManager.Instance.m_uiNickname.gameObject.activeSelf, 300), World.Log.ToString());
 	}
 }

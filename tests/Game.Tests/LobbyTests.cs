@@ -42,6 +42,51 @@ public class LobbyTests
 		Assert.True(World.RunUntil(done, 300), World.Log.ToString());
 	}
 
+	// What the button opens, once shown.
+	static T Open<T>(Component from, string button) where T : Component
+	{
+		if (button.StartsWith("Show"))
+			from.SendMessage(button);
+		else
+			Press(from, button);
+		return Find<T>();
+	}
+
+	static void Close(Popup popup)
+	{
+		World.RunUntil(() => false, 30);	// as long as a player looks at it: its lists have come
+		popup.ClosePopup();
+	}
+
+	// Every screen and popup a player reaches from the lobby's buttons opens, as the host serves its prefab, and the
+	// log holds no exception.
+	[Fact]
+	public void TheLobbysButtonsOpenEveryScreenWithNoException()
+	{
+		EnterLobby(x => { x.Gold = 50000; x.Cash = 100; x.FruitPoint = 500; });
+		LobbyMain main = Find<LobbyMain>();
+		Close(Open<MailBoxPopup>(main, "Bt_Mail"));
+		FriendRequestPopup friends = Open<FriendRequestPopup>(main, "Bt_Friends");
+		Close(Open<FriendSearchPopup>(friends, "Bt_Search"));
+		Close(friends);
+		OptionPopup option = Open<OptionPopup>(main, "Bt_Option");
+		Close(Open<LanguagePopup>(option, "btn_language"));
+		Close(option);
+		LobbyMyInfo info = Find<LobbyMyInfo>();
+		Close(Open<GoldShopPopup>(info, "btn_gold"));
+		Close(Open<CashShopPopup>(info, "btn_cash"));
+		Close(Open<HeartShopPopup>(main, "Bt_Heart"));
+		LobbyShop shop = Open<LobbyShop>(main, "Bt_Shop");
+		Close(Open<PetListPopup>(shop, "Bt_PetList"));
+		Close(Open<DecoListPopup>(shop, "Bt_DecoList"));
+		Press(shop, "Bt_ShopPet");
+		ItemInfoPopup egg = Open<ItemInfoPopup>(Find<ShopSlotPetEgg>(), "ShowDetailPopup");
+		Press(egg, "btn_gold");
+		Press(PopupManager.Instance.m_uiNotice, "Bt_Yes");
+		Close(Find<PetEggOpenPopup>());
+		Assert.DoesNotContain("[Exception]", World.Log.ToString());
+	}
+
 	[Fact]
 	public void ReceivingAMailAddsItsRewardAndTakesItFromTheMailBox()
 	{
