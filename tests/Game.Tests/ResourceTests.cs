@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -71,7 +75,7 @@ public class ResourceTests
 		Assert.NotNull(Rm.GetSlotPrefab("shopslot_normal"));
 		Assert.Equal(3000, Rm.GetDailyRankReward(4).Amount);
 
-		// a mission's contents, its category and event, and its reward message in the string table
+		// a mission's contents, its category and event
 		MissionContent content = Rm.GetMissionContent(1, 3);
 		Assert.Equal(Const.MissionType.kGamePlayCount, content.MissionType);
 		Assert.Equal(new[] { 10, 1, 1, 5 }, new[] { content.Param01, content.RewardCategory, content.RewardItemId, content.RewardAmount });
@@ -79,7 +83,6 @@ public class ResourceTests
 		Assert.Equal(Const.MissionCategory.kEvent_WebURL, Rm.GetMissionInfo(5).Category);
 		Assert.True(Rm.GetMissionInfo(3).StepByStep);
 		Assert.Equal("event_trygamepoint", Rm.GetMissionInfo(3).MissionEvent.PopupName);
-		for (int id = 1; id <= 5; id++) Assert.True(Rm.HasString(Rm.GetMissionInfo(id).RewardMessage));
 	}
 
 	[Fact]
@@ -151,13 +154,81 @@ public class ResourceTests
 	}
 
 	[Fact]
-	public void StringsFallBackToTheirKeyAndTipsComeFromTheCountedOnes()
+	public void EachLanguageHoldsItsOwnTextOfEveryKeyAskedUnknownKeysFallBackAndTipsComeFromTheCountedOnes()
 	{
 		Assert.Equal("no_such_key", Rm.GetString("no_such_key"));
 		Assert.False(Rm.HasString("no_such_key"));
 		string[] tips = { Rm.GetString("tip0"), Rm.GetString("tip1"), Rm.GetString("tip2") };
 		var seen = Enumerable.Range(0, 200).Select(i => Rm.GetLoadingTip()).Distinct().OrderBy(s => s);
 		Assert.Equal(tips.OrderBy(s => s), seen);
+
+		// each language the popup offers (SetLanguage on closing) loads its file: every key asked, the English text's
+		// placeholders, and mostly text of its own
+		string[] asked = KeysAsked().Distinct().ToArray();
+		var texts = new List<string[]>();
+		for (ExLocalization.Language lang = ExLocalization.Language.kKorea; lang < ExLocalization.Language.kMax; lang++) {
+			ExLocalization.Instance.SetLanguage(lang);
+			Assert.Equal(lang, ExLocalization.Instance.CurrentLanguage);
+			Assert.All(asked, k => Assert.True(Rm.HasString(k), lang + " lacks " + k));
+			texts.Add(asked.Select(Rm.GetString).ToArray());
+		}
+		string[] english = texts[(int)ExLocalization.Language.kEnglish];
+		Func<string, string> placeholders = s => string.Join(",", Regex.Matches(s, @"\{\d+[^}]*\}").Select(m => m.Value).OrderBy(p => p));
+		foreach (string[] other in texts) {
+			for (int i = 0; i < asked.Length; i++) Assert.True(placeholders(english[i]) == placeholders(other[i]), asked[i] + ": " + other[i]);
+			Assert.All(texts.Where(t => t != other), t => Assert.True(t.Where((s, i) => s != other[i]).Count() > asked.Length * 3 / 4));
+		}
+	}
+
+	// The keys the scripts ask: those their GetString calls name, the few they name elsewhere, the error codes that
+	// ResponseFail and the callers show, the platform's error and guide step names, and what the data files name.
+	static IEnumerable<string> KeysAsked()
+	{
+		string dir = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "src"))) dir = Path.GetDirectoryName(dir);
+		foreach (string file in Directory.EnumerateFiles(Path.Combine(dir, "src"), "*.cs", SearchOption.AllDirectories))
+			foreach (Match m in Regex.Matches(File.ReadAllText(file), @"Instance\.GetString\s*\(\s*""(\w+)""\s*\)")) yield return m.Groups[1].Value;
+		string named = "loading_resourceupdate loading_login loading_item_data loading_user_data loading_rank_data loading_end_to_lobby " +
+			"BackGroundBonus guide_kCheckTodayFruit_done guide_kHPLevelUpAvailable Gold_Name Cash_Name Heart_Name FruitPoint_Name";
+		foreach (string key in named.Split(' ').Concat(Const.kFruitPointAddString).Concat(Enum.GetNames(typeof(DradevoErrorCode)))) yield return key;
+		foreach (int code in new[] { -9999, -14, -13, -9, -4, -3, 2, 6, 7, 8, 9, 10, 22, 37, 61, 62, 63, 64, 91 }) yield return "err_errormsg_" + code;
+		foreach (GuideManager.GuidePopupType t in Enum.GetValues(typeof(GuideManager.GuidePopupType)))
+			if (t != GuideManager.GuidePopupType.kMax && t != GuideManager.GuidePopupType.kCheckLevelUpAvailable) yield return "guide_" + t;
+		for (ExLocalization.Language l = ExLocalization.Language.kKorea; l < ExLocalization.Language.kMax; l++) yield return ExLocalization.Instance.GetLanguageStringKey(l);
+		for (int i = 1; i <= 12; i++) yield return string.Format("BackGround{0:00}", i);
+		yield return GameData.kMsgDailyPresent;	// the server's mail texts
+		yield return GameData.kMsgReward;
+
+		// items: the rows of the icon and item tables, and every boost item (the random box's results have no icon row)
+		foreach (string table in new[] { "IconInfo", "CharacterInfo", "PetInfo", "CapeInfo", "DecoInfo" })
+			foreach (XmlNode row in HelpXml.LoadInResource("Xml/" + table).SelectNodes("//info")) {
+				Const.ItemCategory c = (Const.ItemCategory)row.GetAttrValue("category").ToInt();
+				int id = row.GetAttrValue("sn").ToInt();
+				string item = string.Format("{0}{1:000}_", Const.kItemCategoryString[(int)c], id);
+				foreach (string part in table == "IconInfo" ? new[] { "Name", "ItemDescription" } : new[] { "Name", "ItemDescription", "Skill", "SkillDescription" })
+					yield return item + part;
+				if (c == Const.ItemCategory.kPet) yield return item + "SkillShort";
+				if (c == Const.ItemCategory.kFruit) yield return string.Format("ui_todayfruit_fruit_{0:00}", id);
+			}
+		for (Const.BoostItemType b = Const.BoostItemType.kExpUp; b < Const.BoostItemType.kMax; b++) {
+			yield return string.Format("BoostItem{0:000}_Name", (int)b);
+			yield return string.Format("BoostItem{0:000}_ItemDescription", (int)b);
+		}
+		foreach (CharInfo ch in Rm.GetCharacterInfoAll().Values) {
+			yield return string.Format("shop_char_unlockmission_{0:000}", ch.ItemId);
+			foreach (CombinationInfo pet in ch.CombinationInfoList) yield return string.Format("Character{0:000}_Combination_{1:000}", ch.ItemId, pet.ItemId);
+		}
+
+		// missions: reward messages, event addresses, achievement names (three steps each), score event steps
+		for (int id = 1; Rm.GetMissionInfo(id) != null; id++) {
+			MissionInfo mission = Rm.GetMissionInfo(id);
+			yield return mission.RewardMessage;
+			if (mission.MissionEvent.IsURLEvent) yield return mission.MissionEvent.GetURL();
+			foreach (MissionContent content in mission.Content) {
+				if (mission.Category == Const.MissionCategory.kAchievement) yield return string.Format("Achievement{0:000}_Name", content.Index / 3 + 1);
+				if (mission.Category == Const.MissionCategory.kEvent_TryGamePoint) yield return string.Format("ui_event_trygamepoint_mission{0:000}", content.Index);
+			}
+		}
 	}
 
 	[Fact]
