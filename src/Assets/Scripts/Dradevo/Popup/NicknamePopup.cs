@@ -258,6 +258,7 @@ public class NicknamePopup : Popup
             login.DoLogin();
         }
 
+        PopupManager.Instance.CloseLoading();
     }
 
     private void ReVisibleNicknamePopup(Notice.Return ret)
