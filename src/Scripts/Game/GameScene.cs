@@ -170,11 +170,6 @@ public class GameScene : Scene {
         GameGlobalManager.Instance.SkillManager = m_manager.m_skill;
 		GameGlobalManager.Instance.SoundManager = SoundManager.Instance;
 
-        SetStatus(GameStatus.kLoading);
-    }
-
-	void Awake () 
-	{
 		ResourceManager.Instance.Load(ResourceManager.ResourceType.kGameItemInfo);
 		ResourceManager.Instance.Load(ResourceManager.ResourceType.kEnemyInfo);
 		ResourceManager.Instance.Load(ResourceManager.ResourceType.kEnemyGameItemInfo);
@@ -185,6 +180,11 @@ public class GameScene : Scene {
 		ResourceManager.Instance.Load(ResourceManager.ResourceType.kEffectInfo);
 		ResourceManager.Instance.Load(ResourceManager.ResourceType.kSkillMissileInfo);
 
+        SetStatus(GameStatus.kLoading);
+    }
+
+	void Awake () 
+	{
 		///////////친구 UI
         m_friendUI.m_uiHPFriendTween.gameObject.SetActive(false);
 
