@@ -104,6 +104,32 @@ public class GameTests
 		}
 	}
 
+	// A game played from the ready screen to its end: the game scene asks for the result scene once, which stays, and
+	// its lobby button adds the game's exp (a level up) and gold here and on the server; nothing throws.
+	[Fact]
+	public void AGameEndsOnTheResultScreenWhoseLobbyButtonAppliesItsExpAndGold()
+	{
+		Lobby(a => a.Exp = LevelInfo.Instance.GetExp(2) - 1);
+		ResultScenePrefab();
+		StartGame();
+		Player player = GameGlobalManager.Instance.Player;
+		player.CollideItem(World.Add<ItemGold>(g => { g.m_gold = 30; g.m_value = 250; }));
+		player.CollideEnemy(null);
+		Assert.True(World.RunUntil(() => Find<GameResultMain>() != null, 300), World.Log.ToString());
+		World.RunUntil(() => false, 5);
+		PressLobby();
+		Assert.True(World.RunUntil(() => Find<LevelUpPopup>() != null, 300), World.Log.ToString());
+		Assert.Equal(2, PlayerInfo.Instance.Level);
+		Assert.Equal(LevelInfo.Instance.GetExp(2) + 1, PlayerInfo.Instance.Exp);
+		Assert.Equal(GameData.kStartGold + 30, PlayerInfo.Instance.Gold);
+		lock (World.Server.Account) {
+			Assert.Equal(2, World.Server.Account.Level);
+			Assert.Equal(LevelInfo.Instance.GetExp(2) + 1, World.Server.Account.Exp);
+			Assert.Equal(GameData.kStartGold + 30 + GameData.kLevelUpGold, World.Server.Account.Gold);
+		}
+		Assert.DoesNotContain("[Exception]", World.Log.ToString());
+	}
+
 	// The seventh kind of fruit switches to the bonus mode: no distance while it lasts (its inspector time), then the
 	// normal mode again.
 	[Fact]
@@ -284,13 +310,19 @@ public class GameTests
 		}
 		GameResultInfo.Instance.Reset();
 		GameResultInfo.Instance.SetResult(point, gold, exp, 0, 0);
+		ResultScenePrefab();
+		SceneManager.Instance.SetNextScene(Const.SceneType.kGameResultScene);
+		Assert.True(World.RunUntil(() => Find<GameResultMain>() != null, 300), World.Log.ToString());
+	}
+
+	// The result scene's prefab as SceneManager loads it, and the popups its lobby button opens.
+	static void ResultScenePrefab()
+	{
 		GameResultScene scene = Prefab<GameResultScene>("Prefabs/Scene/GameResultScene", typeof(UnityEngine.Object));
 		scene.m_prefabMain = Prefab<GameResultMain>("Prefabs/UI/GameResultMain").gameObject;
 		scene.m_prefabFront = Prefab<GameResultFront>("Prefabs/UI/GameResultFront").gameObject;
 		Prefab<LevelUpPopup>(ResourceManager.Instance.GetPopupInfo("levelup").Path);
 		Prefab<RankUpPopup>(ResourceManager.Instance.GetPopupInfo("rankup").Path);
-		SceneManager.Instance.SetNextScene(Const.SceneType.kGameResultScene);
-		Assert.True(World.RunUntil(() => Find<GameResultMain>() != null, 300), World.Log.ToString());
 	}
 
 	static void PressLobby()

@@ -336,6 +336,7 @@ public class GameScene : Scene {
             {
                 SoundManager.Instance.StopSoundWave();
                 SceneManager.Instance.SetNextScene(Const.SceneType.kGameResultScene);
+                m_statusNextTime = float.MaxValue;	// once: this scene lives until the frame's end
             }
             else
             {
