@@ -585,6 +585,7 @@ public class GameScene : Scene {
 		GameGlobalManager.Instance.Player = m_player;
 		GameGlobalManager.Instance.Friend = m_friend;
 
+		GameFriendsInfo.Instance.Reset();
 		GameFriendsInfo.Instance.ResetInGame(m_parent);
 		List<int> friendCharacterId = new List<int>();
 		for (int i = 0; i < GameFriendsInfo.Instance.FriendList.Count; ++i)
