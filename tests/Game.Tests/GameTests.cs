@@ -110,7 +110,6 @@ public class GameTests
 	public void AGameEndsOnTheResultScreenWhoseLobbyButtonAppliesItsExpAndGold()
 	{
 		Lobby(a => a.Exp = LevelInfo.Instance.GetExp(2) - 1);
-		ResultScenePrefab();
 		StartGame();
 		Player player = GameGlobalManager.Instance.Player;
 		player.CollideItem(World.Add<ItemGold>(g => { g.m_gold = 30; g.m_value = 250; }));
@@ -127,6 +126,35 @@ public class GameTests
 			Assert.Equal(LevelInfo.Instance.GetExp(2) + 1, World.Server.Account.Exp);
 			Assert.Equal(GameData.kStartGold + 30 + GameData.kLevelUpGold, World.Server.Account.Gold);
 		}
+		Assert.DoesNotContain("[Exception]", World.Log.ToString());
+	}
+
+	// With friends, the day's sixth game saved (req_gameresult counts it) makes the next game a rush mode: the ready
+	// screen's start enters it, chasing one of the friends alone, and no distance runs while it is announced.
+	[Fact]
+	public void WithFriendsTheGameAfterTheDaysSixthIsARushModeWithOneOfThem()
+	{
+		Lobby(a => {
+			LobbyTests.TwoFriends(a);
+			a.TodayPlayCount = 5;
+			for (int i = 0; i < 3; i++)
+				a.GetMission(2, i).Complete = true;	// the one-chance shop (mission 2) is bought out: no offer on the way back
+		});
+		GameScene game = StartGame();
+		Assert.True(game.IsNormalMode());
+		GameGlobalManager.Instance.Player.CollideEnemy(null);
+		Assert.True(World.RunUntil(() => Find<GameResultMain>() != null, 300), World.Log.ToString());
+		Assert.Equal(6, PlayerInfo.Instance.TodayPlayCount);
+		PressLobby();
+		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene() && SceneManager.Instance.GetLobbyScene().LobbyWait, 300), World.Log.ToString());
+
+		game = StartGame();
+		Assert.True(PlayerInfo.Instance.RushMode);
+		Assert.False(game.IsNormalMode());
+		Assert.Contains(RushModeInfo.Instance.FriendUserKey, new[] { "200002", "200003" });
+		Assert.All(GameFriendsInfo.Instance.FriendList, f => Assert.Equal(RushModeInfo.Instance.FriendUserKey, f.FriendUserKey));
+		World.RunUntil(() => false, 15);
+		Assert.Equal(0f, game.Distance);
 		Assert.DoesNotContain("[Exception]", World.Log.ToString());
 	}
 
@@ -247,8 +275,9 @@ public class GameTests
 
 	const string kUserKey = "123456";	// the guest key the platform stand-in derives from the device id below
 
-	// The lobby as the program reaches it: the login scene and the lobby scene that SceneManager loads (their prefabs
-	// get the components they hold), signed in with the device id that makes kUserKey; world sets the server's account.
+	// The lobby as the program reaches it: the login scene and the lobby scene that SceneManager loads (their prefabs,
+	// and the game's and the result's, get the components they hold), signed in with the device id that makes kUserKey;
+	// world sets the server's account.
 	static void Lobby(Action<Account> world = null)
 	{
 		World.NewGame();
@@ -274,6 +303,8 @@ public class GameTests
 		lobby.m_prefabShop = Prefab<LobbyShop>("Prefabs/UI/LobbyShop").gameObject;
 		lobby.m_prefabFruitPoint = Prefab<LobbyFruitPoint>("Prefabs/UI/LobbyFruitPoint").gameObject;
 		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene() && SceneManager.Instance.GetLobbyScene().LobbyWait), World.Log.ToString());
+		GameScenePrefab();
+		ResultScenePrefab();
 	}
 
 	static T Find<T>() where T : Component
@@ -310,7 +341,6 @@ public class GameTests
 		}
 		GameResultInfo.Instance.Reset();
 		GameResultInfo.Instance.SetResult(point, gold, exp, 0, 0);
-		ResultScenePrefab();
 		SceneManager.Instance.SetNextScene(Const.SceneType.kGameResultScene);
 		Assert.True(World.RunUntil(() => Find<GameResultMain>() != null, 300), World.Log.ToString());
 	}
@@ -333,7 +363,6 @@ public class GameTests
 	// The ready screen's start to the game scene that SceneManager loads, playing.
 	static GameScene StartGame()
 	{
-		GameScenePrefab();
 		SelectBoostItemPopup popup = OpenBoostItems();
 		popup.SendMessage("OnBtMessage", new GameObject("Bt_Start"));
 		Assert.True(World.RunUntil(() => SceneManager.Instance.GetGameScene() != null && SceneManager.Instance.GetGameScene().IsPlaying, 300), World.Log.ToString());

@@ -145,7 +145,7 @@ public class LobbyTests
 	}
 
 	// Two friends on the platform and on the server, whose today's fruit is fruit 1.
-	static void TwoFriends(Account a)
+	internal static void TwoFriends(Account a)
 	{
 		Friends.Instance.RequestAddFriend(200002, () => { }, null);
 		Friends.Instance.RequestAddFriend(200003, () => { }, null);

@@ -25,6 +25,7 @@ public static class World
 		ShopItemInfo.Release();
 		LevelInfo.Release();
 		GameResultInfo.Release();
+		RushModeInfo.Release();
 		// The object pools hold the old engine's objects; the tables that fill them load once a process.
 		typeof(ObjectPoolManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(ResourceManager).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

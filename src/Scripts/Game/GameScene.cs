@@ -1552,6 +1552,7 @@ public class GameScene : Scene {
                     }
 
 					PlayerInfo.Instance.TodayPlayCount = todayplaycount;
+					RushModeInfo.Instance.CheckRushMode();
 					
 					GameResultInfo.Instance.ExpBase = expBase;
 					GameResultInfo.Instance.GoldBase = goldBase;
