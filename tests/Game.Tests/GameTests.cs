@@ -104,6 +104,60 @@ public class GameTests
 		}
 	}
 
+	// A game played from the ready screen to its end: the game scene asks for the result scene once, which stays, and
+	// its lobby button adds the game's exp (a level up) and gold here and on the server; nothing throws.
+	[Fact]
+	public void AGameEndsOnTheResultScreenWhoseLobbyButtonAppliesItsExpAndGold()
+	{
+		Lobby(a => a.Exp = LevelInfo.Instance.GetExp(2) - 1);
+		StartGame();
+		Player player = GameGlobalManager.Instance.Player;
+		player.CollideItem(World.Add<ItemGold>(g => { g.m_gold = 30; g.m_value = 250; }));
+		player.CollideEnemy(null);
+		Assert.True(World.RunUntil(() => Find<GameResultMain>() != null, 300), World.Log.ToString());
+		World.RunUntil(() => false, 5);
+		PressLobby();
+		Assert.True(World.RunUntil(() => Find<LevelUpPopup>() != null, 300), World.Log.ToString());
+		Assert.Equal(2, PlayerInfo.Instance.Level);
+		Assert.Equal(LevelInfo.Instance.GetExp(2) + 1, PlayerInfo.Instance.Exp);
+		Assert.Equal(GameData.kStartGold + 30, PlayerInfo.Instance.Gold);
+		lock (World.Server.Account) {
+			Assert.Equal(2, World.Server.Account.Level);
+			Assert.Equal(LevelInfo.Instance.GetExp(2) + 1, World.Server.Account.Exp);
+			Assert.Equal(GameData.kStartGold + 30 + GameData.kLevelUpGold, World.Server.Account.Gold);
+		}
+		Assert.DoesNotContain("[Exception]", World.Log.ToString());
+	}
+
+	// With friends, the day's sixth game saved (req_gameresult counts it) makes the next game a rush mode: the ready
+	// screen's start enters it, chasing one of the friends alone, and no distance runs while it is announced.
+	[Fact]
+	public void WithFriendsTheGameAfterTheDaysSixthIsARushModeWithOneOfThem()
+	{
+		Lobby(a => {
+			LobbyTests.TwoFriends(a);
+			a.TodayPlayCount = 5;
+			for (int i = 0; i < 3; i++)
+				a.GetMission(2, i).Complete = true;	// the one-chance shop (mission 2) is bought out: no offer on the way back
+		});
+		GameScene game = StartGame();
+		Assert.True(game.IsNormalMode());
+		GameGlobalManager.Instance.Player.CollideEnemy(null);
+		Assert.True(World.RunUntil(() => Find<GameResultMain>() != null, 300), World.Log.ToString());
+		Assert.Equal(6, PlayerInfo.Instance.TodayPlayCount);
+		PressLobby();
+		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene() && SceneManager.Instance.GetLobbyScene().LobbyWait, 300), World.Log.ToString());
+
+		game = StartGame();
+		Assert.True(PlayerInfo.Instance.RushMode);
+		Assert.False(game.IsNormalMode());
+		Assert.Contains(RushModeInfo.Instance.FriendUserKey, new[] { "200002", "200003" });
+		Assert.All(GameFriendsInfo.Instance.FriendList, f => Assert.Equal(RushModeInfo.Instance.FriendUserKey, f.FriendUserKey));
+		World.RunUntil(() => false, 15);
+		Assert.Equal(0f, game.Distance);
+		Assert.DoesNotContain("[Exception]", World.Log.ToString());
+	}
+
 	// The seventh kind of fruit switches to the bonus mode: no distance while it lasts (its inspector time), then the
 	// normal mode again.
 	[Fact]

@@ -170,11 +170,6 @@ public class GameScene : Scene {
         GameGlobalManager.Instance.SkillManager = m_manager.m_skill;
 		GameGlobalManager.Instance.SoundManager = SoundManager.Instance;
 
-        SetStatus(GameStatus.kLoading);
-    }
-
-	void Awake () 
-	{
 		ResourceManager.Instance.Load(ResourceManager.ResourceType.kGameItemInfo);
 		ResourceManager.Instance.Load(ResourceManager.ResourceType.kEnemyInfo);
 		ResourceManager.Instance.Load(ResourceManager.ResourceType.kEnemyGameItemInfo);
@@ -185,6 +180,11 @@ public class GameScene : Scene {
 		ResourceManager.Instance.Load(ResourceManager.ResourceType.kEffectInfo);
 		ResourceManager.Instance.Load(ResourceManager.ResourceType.kSkillMissileInfo);
 
+        SetStatus(GameStatus.kLoading);
+    }
+
+	void Awake () 
+	{
 		///////////친구 UI
         m_friendUI.m_uiHPFriendTween.gameObject.SetActive(false);
 
@@ -336,6 +336,7 @@ public class GameScene : Scene {
             {
                 SoundManager.Instance.StopSoundWave();
                 SceneManager.Instance.SetNextScene(Const.SceneType.kGameResultScene);
+                m_statusNextTime = float.MaxValue;	// once: this scene lives until the frame's end
             }
             else
             {
@@ -584,6 +585,7 @@ public class GameScene : Scene {
 		GameGlobalManager.Instance.Player = m_player;
 		GameGlobalManager.Instance.Friend = m_friend;
 
+		GameFriendsInfo.Instance.Reset();
 		GameFriendsInfo.Instance.ResetInGame(m_parent);
 		List<int> friendCharacterId = new List<int>();
 		for (int i = 0; i < GameFriendsInfo.Instance.FriendList.Count; ++i)
@@ -1550,6 +1552,7 @@ public class GameScene : Scene {
                     }
 
 					PlayerInfo.Instance.TodayPlayCount = todayplaycount;
+					RushModeInfo.Instance.CheckRushMode();
 					
 					GameResultInfo.Instance.ExpBase = expBase;
 					GameResultInfo.Instance.GoldBase = goldBase;
