@@ -78,17 +78,19 @@ public class GameTests
 		World.RunUntil(() => false, 15);
 		Assert.InRange(game.Distance, 5f, 50f);
 
-		ItemGold gold = World.Add<ItemGold>(g => { g.m_gold = 30; g.m_value = 250; });
+		ItemGold gold = (ItemGold)Pooled("gold3");
 		player.CollideItem(gold);
-		ItemFruit fruit = World.Add<ItemFruit>(f => { f.Category = Const.GameItemCategory.kFruit; f.m_type = Const.ItemFruitType.kFruit3; });
+		ItemFruit fruit = (ItemFruit)Pooled("fruit3");
 		player.CollideItem(fruit);
+		ItemPoint star = (ItemPoint)Pooled("point3");
+		player.CollideItem(star);
 		player.CollideEnemy(null);
 		Assert.True(player.IsDie);
 		int distance = (int)game.Distance;
 		Assert.True(World.RunUntil(() => SceneManager.Instance.IsScene(Const.SceneType.kGameResultScene), 300), World.Log.ToString());
 
-		Assert.Equal(260, GameResultInfo.Instance.GamePoint);
-		Assert.Equal(30, GameResultInfo.Instance.Gold);
+		Assert.Equal(gold.m_value + fruit.m_value + star.m_value, GameResultInfo.Instance.GamePoint);
+		Assert.Equal(gold.m_gold, GameResultInfo.Instance.Gold);
 		Assert.Equal(2, GameResultInfo.Instance.Exp);
 		Assert.Equal(distance, GameResultInfo.Instance.Distance);
 		Assert.True(GameResultInfo.Instance.NewRecord);
@@ -96,9 +98,9 @@ public class GameTests
 		Assert.Equal(1, PlayerInfo.Instance.TodayPlayCount);
 		Account a = World.Server.Account;
 		lock (a) {
-			Assert.Equal(GameData.kStartGold + 30, a.Gold);
+			Assert.Equal(GameData.kStartGold + gold.m_gold, a.Gold);
 			Assert.Equal(2, a.Exp);
-			Assert.Equal(260, a.RankGamePoint);
+			Assert.Equal(gold.m_value + fruit.m_value + star.m_value, a.RankGamePoint);
 			Assert.Equal(distance, a.Distance);
 			Assert.Equal(1, a.Fruit[(int)Const.ItemFruitType.kFruit3]);
 		}
@@ -112,7 +114,8 @@ public class GameTests
 		Lobby(a => a.Exp = LevelInfo.Instance.GetExp(2) - 1);
 		StartGame();
 		Player player = GameGlobalManager.Instance.Player;
-		player.CollideItem(World.Add<ItemGold>(g => { g.m_gold = 30; g.m_value = 250; }));
+		player.CollideItem(Pooled("gold3"));	// 30 gold
+		player.CollideItem(Pooled("point3"));	// with the gold's, 280 points: 2 exp
 		player.CollideEnemy(null);
 		Assert.True(World.RunUntil(() => Find<GameResultMain>() != null, 300), World.Log.ToString());
 		World.RunUntil(() => false, 5);
@@ -168,7 +171,7 @@ public class GameTests
 		Player player = GameGlobalManager.Instance.Player;
 		for (int i = 0; i < (int)Const.ItemFruitType.kMax; i++) {
 			Assert.False(game.IsBonusMode());
-			player.CollideItem(World.Add<ItemFruit>(f => { f.Category = Const.GameItemCategory.kFruit; f.m_type = (Const.ItemFruitType)i; }));
+			player.CollideItem(Pooled("fruit" + (i + 1)));
 		}
 		Assert.True(game.IsBonusMode());
 		float distance = game.Distance;
@@ -304,6 +307,12 @@ public class GameTests
 		}
 		PlayerPrefs.SetString("DradevoDeviceID", "001e240" + new string('0', 25));
 		Assert.True(World.RunUntil(() => SceneManager.Instance.IsLobbyScene() && SceneManager.Instance.GetLobbyScene().LobbyWait), World.Log.ToString());
+	}
+
+	// The item the game's pool gives for a GameItemInfo row, as the drops take it.
+	static Item Pooled(string name)
+	{
+		return ObjectPoolManager.Instance.GetPoolObject("GameItemInfo_" + name).GetComponent<Item>();
 	}
 
 	static T Find<T>() where T : Component

@@ -3,9 +3,9 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 
-// The one test helper: a fresh engine with the main scene as the Host loads it, the server stand-in on loopback,
-// components added the way a scene holds them (blank objects in their inspector fields), and frames run until a
-// condition holds. The log the frames print is kept, so that a test can see the scripts' exceptions.
+// The one test helper: a fresh engine with the main scene as the Host loads it (and the prefabs as it serves them),
+// the server stand-in on loopback, and frames run until a condition holds. The log the frames print is kept, so that
+// a test can see the scripts' exceptions.
 public static class World
 {
 	public static GameServer Server;
@@ -33,18 +33,6 @@ public static class World
 		Engine.onLoadLevel = Scenes.Load;
 		Engine.onLoadPrefab = Prefabs.Fill;
 		Scenes.Load(1);
-	}
-
-	// Adds T on a new object; setup runs after its inspector fields are filled and before Awake.
-	public static T Add<T>(Action<T> setup = null) where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		Scenes.FillBlanks(c);
-		if (setup != null) setup(c);
-		go.SetActive(true);
-		return c;
 	}
 
 	public static bool RunUntil(Func<bool> done, int maxFrames = 900)
