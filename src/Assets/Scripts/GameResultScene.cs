@@ -81,6 +81,7 @@ public class GameResultScene : Scene {
             else {
                 GuideManager.Instance.AddGuideEvent(GuideManager.GuideEvent.kMoveToLobby);
                 SceneManager.Instance.SetNextScene(Const.SceneType.kLobbyScene);
+                m_checkLevelUpStep = CheckLevelUpStep.kNoCheck;
             }
             break;
             
