@@ -47,6 +47,12 @@ public class GameData
 	public static readonly int[][] kBoostProducts = { new int[] { 1, 500 }, new int[] { 2, 500 }, new int[] { 3, 1000 }, new int[] { 4, 1500 }, new int[] { kRandomBoxItemId, 800 } };	// itemid, gold
 	public static readonly object[][] kCashProducts = {	// product id, itemid, won, dollar, gems
 		new object[] { "gem_10", 1, 1100, 0.99f, 10 }, new object[] { "gem_55", 2, 5500, 4.99f, 55 }, new object[] { "gem_120", 3, 11000, 9.99f, 120 } };
+	public static readonly int[][] kSetItems = { new int[] { 1, 20, kPriceCash }, new int[] { 2, 10, kPriceCash } };	// itemid, price, type
+	public static readonly Reward[][] kSetItemGoods = {	// what each set of kSetItems holds
+		new Reward[] { new Reward((int)Const.ItemCategory.kGold, 0, 20000), new Reward((int)Const.ItemCategory.kCash, 0, 5),
+			new Reward((int)Const.ItemCategory.kHeart, 0, 3) },
+		new Reward[] { new Reward((int)Const.ItemCategory.kBoostItem, 1, 3), new Reward((int)Const.ItemCategory.kBoostItem, 2, 3),
+			new Reward((int)Const.ItemCategory.kGold, 0, 5000) } };
 
 	public const int kPurchaseFruitPoint = 10;		// fruit points a purchase gives
 	public const int kUpgradeFruitPoint = 10;		// fruit points an upgrade gives

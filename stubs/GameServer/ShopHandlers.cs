@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the shop pages (product lists, purchases, pet eggs, boost items, the deco
+// Stand-in for the game's servers: the shop pages (product lists, purchases, set items, pet eggs, boost items, the deco
 // inventory), the shop unlocks, selecting and deleting owned items, and the upgrades (items, HP and attack levels).
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ public partial class GameServer
 		m_routes["purchase_cape.php"] = q => PurchaseItem(q, Const.ItemCategory.kCape, "capeid");
 		m_routes["purchase_deco.php"] = q => PurchaseItem(q, Const.ItemCategory.kDeco, "decoid");
 		m_routes["purchase_petegg.php"] = PurchasePetEgg;
-		m_routes["purchase_setitem.php"] = q => new Res(ResponseCode.InvalidProduct);	// no set item is on sale here
+		m_routes["purchase_setitem.php"] = PurchaseSetItem;
 		m_routes["purchase_gold.php"] = q => PurchaseWithCash(q, GameData.kGoldProducts, Const.ItemCategory.kGold);
 		m_routes["purchase_heart.php"] = q => PurchaseWithCash(q, GameData.kHeartProducts, Const.ItemCategory.kHeart);
 		m_routes["purchase_inven.php"] = q => PurchaseWithCash(q, GameData.kInvenProducts, Const.ItemCategory.kDecoInvenExtend);
@@ -133,6 +133,9 @@ public partial class GameServer
 		XmlElement boosts = r.Text(r.Sub("get_shoplist_boostitem"), "product_list", null);
 		foreach (int[] boost in GameData.kBoostProducts)
 			Product(r, boosts, "itemid", boost[0], "price", boost[1], "pricetype", GameData.kPriceGold, "status", 0);
+		XmlElement sets = r.Text(r.Sub("get_shoplist_setitem"), "product_list", null);
+		foreach (int[] set in GameData.kSetItems)
+			Product(r, sets, "itemid", set[0], "grade", 0, "price", set[1], "price_before", set[1], "pricetype", set[2], "status", 0, "order", set[0]);
 		CashProducts(r, r.Sub("get_shoplist_cash"));
 		return r;
 	}
@@ -221,6 +224,27 @@ public partial class GameServer
 		Account.FruitPoint += GameData.kPurchaseFruitPoint;
 		Res r = new Res(ResponseCode.Success, "petid", pet.Id, "petlevel", pet.Level);
 		MyInfo(r, GameData.kPurchaseFruitPoint);
+		return r;
+	}
+
+	// A set item: its price, and each item it holds (a deco over the inventory goes to the mail box).
+	private Res PurchaseSetItem(Req q)
+	{
+		int index = Array.FindIndex(GameData.kSetItems, row => row[0] == q.Int("itemId"));
+		if (index < 0)
+			return new Res(ResponseCode.InvalidProduct);
+		if (q.Int("price") != GameData.kSetItems[index][1])
+			return new Res(ResponseCode.PriceMismatch);
+		int code = Spend(GameData.kSetItems[index][1], GameData.kSetItems[index][2]);
+		if (code != ResponseCode.Success)
+			return new Res(code);
+
+		Res r = new Res(ResponseCode.Success);
+		MyInfo(r, 0);	// the money once paid: the client adds the items as rewards
+		foreach (Reward item in GameData.kSetItemGoods[index]) {
+			bool full = Account.Grant(item.Category, item.ItemId, 1, item.Amount, GameData.kMsgReward);
+			r.Node("item", "category", item.Category, "itemid", item.ItemId, "level", 1, "amount", item.Amount, "invenfull", full);
+		}
 		return r;
 	}
 

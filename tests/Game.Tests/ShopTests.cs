@@ -10,6 +10,7 @@ public class ShopTests
 	static ItemInfoPopup OpenItem(string tab, Const.ItemCategory category, int itemId)
 	{
 		LobbyTests.Prefab<ShopSlotNormal>("Prefabs/Slot/shopslot_normal");
+		LobbyTests.Prefab<ShopSlotSetItem>("Prefabs/Slot/shopslot_setitem");	// the characters' tab lists the set items first
 		LobbyTests.Prefab<ItemInfoPopup>("Prefabs/Popup/iteminfo");
 		if (!SceneManager.Instance.GetLobbyScene().IsSubScene(LobbyScene.LobbySubScene.kShop)) {
 			LobbyTests.Press(LobbyTests.Find<LobbyMain>(), "Bt_Shop");

@@ -439,6 +439,7 @@ public class LobbyShop : MonoBehaviour
 			XmlDocument xml = NetworkManager.Instance.GetResponseXml();
 			int code = ((XmlNode)xml).GetInnerValue( "response/code" ).ToInt();
 			if( code == 0 ) {
+				SceneManager.Instance.GetLobbyScene().SetMyInfo( ((XmlNode)xml).SelectSingleNode( "response/myinfo" ), Const.FruitPointAddType.kPurchaseItem );
 				XmlNodeList nodelist = ((XmlNode)xml).SelectNodes( "response/item" );
 				foreach( XmlNode node in nodelist ) {
 					int category = node.GetAttrValue( "category" ).ToInt();

@@ -440,6 +440,7 @@ public class LoginScene : Scene
 		ShopItemInfo.Instance.Clear(Const.ItemCategory.kCash);
 		ShopItemInfo.Instance.Clear(Const.ItemCategory.kCashEvent);
 		ShopItemInfo.Instance.Clear(Const.ItemCategory.kMonthlyCard);
+		ShopItemInfo.Instance.Clear(Const.ItemCategory.kSetItem);
 
 		bool success = false;
 		int tryCount = Const.kTryCount;
@@ -469,6 +470,7 @@ public class LoginScene : Scene
 						InitShopItemCape(xml.SelectSingleNode("response/get_shoplist_cape/response"));
 						InitShopItemDeco(xml.SelectSingleNode("response/get_shoplist_deco/response"));
 						InitShopItemBoostItem(xml.SelectSingleNode("response/get_shoplist_boostitem/response"));
+						InitShopItemSetItem(xml.SelectSingleNode("response/get_shoplist_setitem/response"));
 
 						InitShopItemCash(xml.SelectSingleNode("response/get_shoplist_cash/response"));
 
@@ -553,6 +555,24 @@ public class LoginScene : Scene
 			item.Status = node.GetInnerValue("status").ToInt();
 			item.Order = node.GetInnerValue("order").ToInt();
 			ShopItemInfo.Instance.AddItem(Const.ItemCategory.kPetEgg, item);
+		}
+	}
+
+	private void InitShopItemSetItem(XmlNode xmlNode)
+	{
+		XmlNodeList listProducts = xmlNode.SelectNodes("product_list/product");
+		foreach (XmlNode node in listProducts)
+		{
+			ShopItem item = new ShopItem();
+			item.Category = Const.ItemCategory.kSetItem;
+			item.ItemId = node.GetInnerValue("itemid").ToInt();
+			item.Grade = node.GetInnerValue("grade").ToInt();
+			item.Price = node.GetInnerValue("price").ToInt();
+			item.PriceBefore = node.GetInnerValue("price_before").ToInt();
+			item.PriceType = node.GetInnerValue("pricetype").ToInt();
+			item.Status = node.GetInnerValue("status").ToInt();
+			item.Order = node.GetInnerValue("order").ToInt();
+			ShopItemInfo.Instance.AddItem(Const.ItemCategory.kSetItem, item);
 		}
 	}
 

@@ -1,0 +1,37 @@
+using UnityEngine;
+using Xunit;
+
+// Jobs that wait on the server stand-in's answers: a set item bought from the shop.
+public class ServerTests
+{
+	// The shop opens on the characters, the set items first (ShopSlotSetItem); buying the starter set spends its gems,
+	// and the lobby's reward popups give each item it holds (20000 gold, 5 gems, 3 hearts).
+	[Fact]
+	public void BuyingASetItemSpendsItsPriceAndGrantsWhatItHolds()
+	{
+		Account a = null;
+		LobbyTests.EnterLobby(x => { a = x; x.Cash = 30; });
+		LobbyTests.Prefab<ShopSlotSetItem>("Prefabs/Slot/shopslot_setitem");	// the shop's set item slot
+		LobbyTests.Prefab<ShopSlotNormal>("Prefabs/Slot/shopslot_normal");
+		int gold = PlayerInfo.Instance.Gold, cash = 30 - GameData.kSetItems[0][1] + 5;
+		LobbyTests.Press(LobbyTests.Find<LobbyMain>(), "Bt_Shop");
+		ShopSlotSetItem slot = LobbyTests.Find<ShopSlotSetItem>();
+		Assert.Equal(1, slot.ItemId);
+		Assert.Equal(GameData.kSetItems[0][1].ToString(), slot.m_uiCashPrice.text);
+
+		LobbyTests.Press(slot, "btn_cash");
+		LobbyTests.Press(PopupManager.Instance.m_uiNotice, "Bt_Yes");
+		foreach (Reward item in GameData.kSetItemGoods[0]) {
+			LobbyTests.Until(() => PopupManager.Instance.IsActivePopup("rewarditem"));
+			LobbyTests.Press(LobbyTests.Find<RewardItemPopup>(), "Bt_Close");
+		}
+		LobbyTests.Until(() => PlayerInfo.Instance.Heart == 8);
+		Assert.Equal(gold + 20000, PlayerInfo.Instance.Gold);
+		Assert.Equal(cash, PlayerInfo.Instance.Cash);
+		lock (a) {
+			Assert.Equal(gold + 20000, a.Gold);
+			Assert.Equal(cash, a.Cash);
+			Assert.Equal(8, a.Heart);
+		}
+	}
+}
