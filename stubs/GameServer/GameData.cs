@@ -47,6 +47,8 @@ public class GameData
 	public static readonly int[][] kBoostProducts = { new int[] { 1, 500 }, new int[] { 2, 500 }, new int[] { 3, 1000 }, new int[] { 4, 1500 }, new int[] { kRandomBoxItemId, 800 } };	// itemid, gold
 	public static readonly object[][] kCashProducts = {	// product id, itemid, won, dollar, gems
 		new object[] { "gem_10", 1, 1100, 0.99f, 10 }, new object[] { "gem_55", 2, 5500, 4.99f, 55 }, new object[] { "gem_120", 3, 11000, 9.99f, 120 } };
+	public static readonly object[][] kOneChanceProducts = {	// product id, itemid, won, dollar; the gems: MissionInfo's one-chance shop
+		new object[] { "onechance_30", 1, 1100, 0.99f }, new object[] { "onechance_70", 2, 2200, 1.99f }, new object[] { "onechance_150", 3, 3300, 2.99f } };
 	public static readonly int[][] kSetItems = { new int[] { 1, 20, kPriceCash }, new int[] { 2, 10, kPriceCash } };	// itemid, price, type
 	public static readonly Reward[][] kSetItemGoods = {	// what each set of kSetItems holds
 		new Reward[] { new Reward((int)Const.ItemCategory.kGold, 0, 20000), new Reward((int)Const.ItemCategory.kCash, 0, 5),
@@ -90,6 +92,7 @@ public class GameData
 	private Dictionary<int, DataItem>[] m_items = new Dictionary<int, DataItem>[(int)Const.ItemCategory.kMax];
 	public Dictionary<int, Reward[]> Missions = new Dictionary<int, Reward[]>();		// mission id -> reward of each content index
 	public Dictionary<int, Reward> DailyRankRewards = new Dictionary<int, Reward>();	// rank id -> reward
+	public Dictionary<int, int> OneChanceGems = new Dictionary<int, int>();			// one-chance product itemid -> its gems
 
 	public static string Folder
 	{
@@ -123,6 +126,8 @@ public class GameData
 				int index = Attr(content, "index");
 				if (index >= 0 && index < rewards.Length)
 					rewards[index] = new Reward(Attr(content, "category"), Attr(content, "itemid"), Attr(content, "amount"));
+				if (node.Attributes["category"].Value == "onechanceshop")	// param02: the product that completes it
+					OneChanceGems[Attr(content, "param02")] = Attr(content, "amount");
 			}
 			Missions[Attr(node, "id")] = rewards;
 		}

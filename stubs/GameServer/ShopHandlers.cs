@@ -136,7 +136,11 @@ public partial class GameServer
 		XmlElement sets = r.Text(r.Sub("get_shoplist_setitem"), "product_list", null);
 		foreach (int[] set in GameData.kSetItems)
 			Product(r, sets, "itemid", set[0], "grade", 0, "price", set[1], "price_before", set[1], "pricetype", set[2], "status", 0, "order", set[0]);
-		CashProducts(r, r.Sub("get_shoplist_cash"));
+		// type 1: the one-chance shop's gems, which only the login's list tells apart
+		XmlElement cash = CashProducts(r, r.Sub("get_shoplist_cash"));
+		foreach (object[] row in GameData.kOneChanceProducts)
+			Product(r, cash, "type", 1, "pid", row[0], "itemid", row[1], "price", row[2], "price_en", row[3],
+				"amount", Data.OneChanceGems[(int)row[1]], "order", row[1]);
 		return r;
 	}
 
@@ -151,11 +155,12 @@ public partial class GameServer
 	}
 
 	// Gems for real money: bought through the market's billing, which answers unpaid here.
-	private void CashProducts(Res r, XmlElement parent)
+	private XmlElement CashProducts(Res r, XmlElement parent)
 	{
 		XmlElement list = r.Text(parent, "product_list", null);
 		foreach (object[] row in GameData.kCashProducts)
 			Product(r, list, "type", 0, "pid", row[0], "itemid", row[1], "price", row[2], "price_en", row[3], "amount", row[4], "order", row[1]);
+		return list;
 	}
 
 	// Characters the player does not own may be tried in a game at full level until the day ends.
