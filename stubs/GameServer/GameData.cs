@@ -110,6 +110,12 @@ public class GameData
 		return m_items[(int)category].TryGetValue(itemId, out item) ? item : null;
 	}
 
+	// The deco the last level of a character, pet or cape gives: DecoInfo's deco of the same number.
+	public int RewardDeco(Const.ItemCategory category, int itemId)
+	{
+		return category != Const.ItemCategory.kDeco && GetItem(Const.ItemCategory.kDeco, itemId) != null ? itemId : 0;
+	}
+
 	public void Load()
 	{
 		for (int i = 0; i < m_items.Length; i++)

@@ -122,9 +122,9 @@ public partial class GameServer
 					price = GameData.kCharacterPrice;	// the locked price; u_price is the one once the unlock mission is done
 					type = GameData.kPriceCash;
 				}
-				Product(r, list, "itemid", item.Id, "grade", 0, "rewarditem", 0, "price", price, "price_before", price, "pricetype", type,
-					"u_mission", item.UnlockMission, "u_price", GameData.kCharacterUnlockedPrice, "u_pricetype", GameData.kPriceGold,
-					"lefttime", 0, "status", 0, "order", item.Id);
+				Product(r, list, "itemid", item.Id, "grade", 0, "rewarditem", Data.RewardDeco(categories[i], item.Id), "price", price,
+					"price_before", price, "pricetype", type, "u_mission", item.UnlockMission, "u_price", GameData.kCharacterUnlockedPrice,
+					"u_pricetype", GameData.kPriceGold, "lefttime", 0, "status", 0, "order", item.Id);
 			}
 		}
 		XmlElement eggs = r.Text(r.Sub("get_shoplist_petegg"), "product_list", null);
@@ -373,6 +373,10 @@ public partial class GameServer
 		item.Level++;
 		Account.FruitPoint += GameData.kUpgradeFruitPoint;
 		Res r = new Res(ResponseCode.Success, "level", item.Level);
+		int deco = Data.RewardDeco(category, itemId);
+		if (item.Level == Const.kItemMaxLevel && deco > 0)	// the last level earns the item's deco
+			r.Node("rewarditem", "category", (int)Const.ItemCategory.kDeco, "itemid", deco, "level", 1, "amount", 1,
+				"inven_full", Account.Grant((int)Const.ItemCategory.kDeco, deco, 1, 1, GameData.kMsgReward));
 		MyInfo(r, GameData.kUpgradeFruitPoint);
 		return r;
 	}
