@@ -34,7 +34,7 @@ public class MissionData
 
 public class PlatformNotice
 {
-	public string Title = string.Empty, Content = string.Empty, ImagePath = string.Empty, URL = string.Empty;
+	public string Title = string.Empty, Content = string.Empty, ImagePath = "notice.png", URL = string.Empty;	// the image under the cdn
 	public int Platform, FrequencyTime;
 	public bool Frequency;
 }

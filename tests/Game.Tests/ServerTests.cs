@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs that wait on the server stand-in's answers: a set item bought from the shop.
+// Jobs that wait on the server stand-in's answers: a set item bought from the shop, an image notice before the lobby.
 public class ServerTests
 {
 	// The shop opens on the characters, the set items first (ShopSlotSetItem); buying the starter set spends its gems,
@@ -33,5 +33,34 @@ public class ServerTests
 			Assert.Equal(cash, a.Cash);
 			Assert.Equal(8, a.Heart);
 		}
+	}
+
+	// The player, closing the image notice once it shows (while EnterLobby runs the frames until the lobby is ready).
+	class Reader : MonoBehaviour
+	{
+		public string Image;
+
+		void Update()
+		{
+			ImageNotice notice = PopupManager.Instance.m_uiImageNotice;
+			if (!notice.gameObject.activeSelf)
+				return;
+			Image = notice.m_uiTexture.material.mainTexture.name;
+			notice.SendMessage("OnBtMessage", new GameObject("btn_close"));
+		}
+	}
+
+	// The lobby shows an image notice (its image from the address the image-notice list gives) and waits until it is
+	// closed; then it is ready.
+	[Fact]
+	public void AnImageNoticeIsShownAndClosedBeforeTheLobbyIsReady()
+	{
+		Reader reader = null;
+		LobbyTests.EnterLobby(a => {
+			a.ImageNotices.Add(new PlatformNotice { Title = "Event" });
+			reader = new GameObject("Reader").AddComponent<Reader>();
+		});
+		Assert.Equal(GameServer.kDefaultPrefix + "cdn/notice.png", reader.Image);
+		Assert.Equal(reader.Image, NoticeInfo.Instance.ImageNoticeList[0].ImgUrl);
 	}
 }
