@@ -43,6 +43,8 @@ public class Account
 {
 	public bool Registered, Push = true;
 	public string UserKey = string.Empty, Nickname = string.Empty, ProfileURL = string.Empty, Session;
+	public string PushToken = string.Empty;	// the device's push registration id, and its platform (device_type)
+	public int DeviceType;
 	public int MarketReview;
 
 	public int Level = 1, Exp, Gold, Cash, Heart, HPLevel = 1, AttackLevel = 1, CharacterId = 1, PetId = -1, CapeId = 1, DecoInvenAmount;

@@ -86,6 +86,8 @@ public partial class GameServer
 
 		if (q.Has("profile_url"))
 			Account.ProfileURL = q["profile_url"];
+		Account.PushToken = q["token"];
+		Account.DeviceType = q.Int("device_type");
 		int today = Account.Now / 86400;
 		bool todayFirst = Account.LoginDay != today;
 		Account.LoginDay = today;
