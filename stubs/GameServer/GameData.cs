@@ -47,6 +47,14 @@ public class GameData
 	public static readonly int[][] kBoostProducts = { new int[] { 1, 500 }, new int[] { 2, 500 }, new int[] { 3, 1000 }, new int[] { 4, 1500 }, new int[] { kRandomBoxItemId, 800 } };	// itemid, gold
 	public static readonly object[][] kCashProducts = {	// product id, itemid, won, dollar, gems
 		new object[] { "gem_10", 1, 1100, 0.99f, 10 }, new object[] { "gem_55", 2, 5500, 4.99f, 55 }, new object[] { "gem_120", 3, 11000, 9.99f, 120 } };
+	public static readonly object[][] kOneChanceProducts = {	// product id, itemid, won, dollar; the gems: MissionInfo's one-chance shop
+		new object[] { "onechance_30", 1, 1100, 0.99f }, new object[] { "onechance_70", 2, 2200, 1.99f }, new object[] { "onechance_150", 3, 3300, 2.99f } };
+	public static readonly int[][] kSetItems = { new int[] { 1, 20, kPriceCash }, new int[] { 2, 10, kPriceCash } };	// itemid, price, type
+	public static readonly Reward[][] kSetItemGoods = {	// what each set of kSetItems holds
+		new Reward[] { new Reward((int)Const.ItemCategory.kGold, 0, 20000), new Reward((int)Const.ItemCategory.kCash, 0, 5),
+			new Reward((int)Const.ItemCategory.kHeart, 0, 3) },
+		new Reward[] { new Reward((int)Const.ItemCategory.kBoostItem, 1, 3), new Reward((int)Const.ItemCategory.kBoostItem, 2, 3),
+			new Reward((int)Const.ItemCategory.kGold, 0, 5000) } };
 
 	public const int kPurchaseFruitPoint = 10;		// fruit points a purchase gives
 	public const int kUpgradeFruitPoint = 10;		// fruit points an upgrade gives
@@ -84,6 +92,7 @@ public class GameData
 	private Dictionary<int, DataItem>[] m_items = new Dictionary<int, DataItem>[(int)Const.ItemCategory.kMax];
 	public Dictionary<int, Reward[]> Missions = new Dictionary<int, Reward[]>();		// mission id -> reward of each content index
 	public Dictionary<int, Reward> DailyRankRewards = new Dictionary<int, Reward>();	// rank id -> reward
+	public Dictionary<int, int> OneChanceGems = new Dictionary<int, int>();			// one-chance product itemid -> its gems
 
 	public static string Folder
 	{
@@ -99,6 +108,12 @@ public class GameData
 	{
 		DataItem item;
 		return m_items[(int)category].TryGetValue(itemId, out item) ? item : null;
+	}
+
+	// The deco the last level of a character, pet or cape gives: DecoInfo's deco of the same number.
+	public int RewardDeco(Const.ItemCategory category, int itemId)
+	{
+		return category != Const.ItemCategory.kDeco && GetItem(Const.ItemCategory.kDeco, itemId) != null ? itemId : 0;
 	}
 
 	public void Load()
@@ -117,6 +132,8 @@ public class GameData
 				int index = Attr(content, "index");
 				if (index >= 0 && index < rewards.Length)
 					rewards[index] = new Reward(Attr(content, "category"), Attr(content, "itemid"), Attr(content, "amount"));
+				if (node.Attributes["category"].Value == "onechanceshop")	// param02: the product that completes it
+					OneChanceGems[Attr(content, "param02")] = Attr(content, "amount");
 			}
 			Missions[Attr(node, "id")] = rewards;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the shop pages (product lists, purchases, pet eggs, boost items, the deco
+// Stand-in for the game's servers: the shop pages (product lists, purchases, set items, pet eggs, boost items, the deco
 // inventory), the shop unlocks, selecting and deleting owned items, and the upgrades (items, HP and attack levels).
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ public partial class GameServer
 		m_routes["purchase_cape.php"] = q => PurchaseItem(q, Const.ItemCategory.kCape, "capeid");
 		m_routes["purchase_deco.php"] = q => PurchaseItem(q, Const.ItemCategory.kDeco, "decoid");
 		m_routes["purchase_petegg.php"] = PurchasePetEgg;
-		m_routes["purchase_setitem.php"] = q => new Res(ResponseCode.InvalidProduct);	// no set item is on sale here
+		m_routes["purchase_setitem.php"] = PurchaseSetItem;
 		m_routes["purchase_gold.php"] = q => PurchaseWithCash(q, GameData.kGoldProducts, Const.ItemCategory.kGold);
 		m_routes["purchase_heart.php"] = q => PurchaseWithCash(q, GameData.kHeartProducts, Const.ItemCategory.kHeart);
 		m_routes["purchase_inven.php"] = q => PurchaseWithCash(q, GameData.kInvenProducts, Const.ItemCategory.kDecoInvenExtend);
@@ -122,9 +122,9 @@ public partial class GameServer
 					price = GameData.kCharacterPrice;	// the locked price; u_price is the one once the unlock mission is done
 					type = GameData.kPriceCash;
 				}
-				Product(r, list, "itemid", item.Id, "grade", 0, "rewarditem", 0, "price", price, "price_before", price, "pricetype", type,
-					"u_mission", item.UnlockMission, "u_price", GameData.kCharacterUnlockedPrice, "u_pricetype", GameData.kPriceGold,
-					"lefttime", 0, "status", 0, "order", item.Id);
+				Product(r, list, "itemid", item.Id, "grade", 0, "rewarditem", Data.RewardDeco(categories[i], item.Id), "price", price,
+					"price_before", price, "pricetype", type, "u_mission", item.UnlockMission, "u_price", GameData.kCharacterUnlockedPrice,
+					"u_pricetype", GameData.kPriceGold, "lefttime", 0, "status", 0, "order", item.Id);
 			}
 		}
 		XmlElement eggs = r.Text(r.Sub("get_shoplist_petegg"), "product_list", null);
@@ -133,7 +133,14 @@ public partial class GameServer
 		XmlElement boosts = r.Text(r.Sub("get_shoplist_boostitem"), "product_list", null);
 		foreach (int[] boost in GameData.kBoostProducts)
 			Product(r, boosts, "itemid", boost[0], "price", boost[1], "pricetype", GameData.kPriceGold, "status", 0);
-		CashProducts(r, r.Sub("get_shoplist_cash"));
+		XmlElement sets = r.Text(r.Sub("get_shoplist_setitem"), "product_list", null);
+		foreach (int[] set in GameData.kSetItems)
+			Product(r, sets, "itemid", set[0], "grade", 0, "price", set[1], "price_before", set[1], "pricetype", set[2], "status", 0, "order", set[0]);
+		// type 1: the one-chance shop's gems, which only the login's list tells apart
+		XmlElement cash = CashProducts(r, r.Sub("get_shoplist_cash"));
+		foreach (object[] row in GameData.kOneChanceProducts)
+			Product(r, cash, "type", 1, "pid", row[0], "itemid", row[1], "price", row[2], "price_en", row[3],
+				"amount", Data.OneChanceGems[(int)row[1]], "order", row[1]);
 		return r;
 	}
 
@@ -148,11 +155,12 @@ public partial class GameServer
 	}
 
 	// Gems for real money: bought through the market's billing, which answers unpaid here.
-	private void CashProducts(Res r, XmlElement parent)
+	private XmlElement CashProducts(Res r, XmlElement parent)
 	{
 		XmlElement list = r.Text(parent, "product_list", null);
 		foreach (object[] row in GameData.kCashProducts)
 			Product(r, list, "type", 0, "pid", row[0], "itemid", row[1], "price", row[2], "price_en", row[3], "amount", row[4], "order", row[1]);
+		return list;
 	}
 
 	// Characters the player does not own may be tried in a game at full level until the day ends.
@@ -221,6 +229,27 @@ public partial class GameServer
 		Account.FruitPoint += GameData.kPurchaseFruitPoint;
 		Res r = new Res(ResponseCode.Success, "petid", pet.Id, "petlevel", pet.Level);
 		MyInfo(r, GameData.kPurchaseFruitPoint);
+		return r;
+	}
+
+	// A set item: its price, and each item it holds (a deco over the inventory goes to the mail box).
+	private Res PurchaseSetItem(Req q)
+	{
+		int index = Array.FindIndex(GameData.kSetItems, row => row[0] == q.Int("itemId"));
+		if (index < 0)
+			return new Res(ResponseCode.InvalidProduct);
+		if (q.Int("price") != GameData.kSetItems[index][1])
+			return new Res(ResponseCode.PriceMismatch);
+		int code = Spend(GameData.kSetItems[index][1], GameData.kSetItems[index][2]);
+		if (code != ResponseCode.Success)
+			return new Res(code);
+
+		Res r = new Res(ResponseCode.Success);
+		MyInfo(r, 0);	// the money once paid: the client adds the items as rewards
+		foreach (Reward item in GameData.kSetItemGoods[index]) {
+			bool full = Account.Grant(item.Category, item.ItemId, 1, item.Amount, GameData.kMsgReward);
+			r.Node("item", "category", item.Category, "itemid", item.ItemId, "level", 1, "amount", item.Amount, "invenfull", full);
+		}
 		return r;
 	}
 
@@ -344,6 +373,10 @@ public partial class GameServer
 		item.Level++;
 		Account.FruitPoint += GameData.kUpgradeFruitPoint;
 		Res r = new Res(ResponseCode.Success, "level", item.Level);
+		int deco = Data.RewardDeco(category, itemId);
+		if (item.Level == Const.kItemMaxLevel && deco > 0)	// the last level earns the item's deco
+			r.Node("rewarditem", "category", (int)Const.ItemCategory.kDeco, "itemid", deco, "level", 1, "amount", 1,
+				"inven_full", Account.Grant((int)Const.ItemCategory.kDeco, deco, 1, 1, GameData.kMsgReward));
 		MyInfo(r, GameData.kUpgradeFruitPoint);
 		return r;
 	}
