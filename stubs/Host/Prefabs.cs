@@ -113,8 +113,15 @@ public static class Prefabs {
 		Type script;
 		if (kPrefabs.TryGetValue(path, out fill) || Tables().TryGetValue(path, out fill)) fill(prefab);
 		else if (path.StartsWith("Prefabs/") && kScripts.TryGetValue(path.Substring(8), out script)) Put(prefab, script, null);
+		else if (path.StartsWith("Prefabs/Icon/")) Put(prefab, Icon(prefab.name), null);
 		else return false;
 		return true;
+	}
+
+	// An icon holds the icon script of its kind (IconPet for IconPet and ShopViewPet001), else IconBase.
+	static Type Icon(string name) {
+		Type type = typeof(IconBase).Assembly.GetType("Icon" + name.Replace("Icon", "").Replace("ShopView", "").TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9'));
+		return type != null && type.IsSubclassOf(typeof(IconBase)) ? type : typeof(IconBase);
 	}
 
 	// The main scene's inspector data.
@@ -209,6 +216,7 @@ public static class Prefabs {
 			if (box is TreasureBox) Set(box, "m_sprite", new Sprite[1]);
 		});
 		Rows("MissionInfo", n => p => Put<EventGameUI>(p), "gameuiprefab");
+		Rows("MissionInfo", n => p => Put<EventLobbyButton>(p), "lobbybuttonprefab");
 		Rows("SkillMissileInfo", n => p => Put<SkillMissileBase>(p));
 		Rows("PetInfo", n => p => Put<Pet>(p), "prefab", "game");
 		Rows("CharacterInfo", n => p => Put<Character>(p), "prefab", "game");
