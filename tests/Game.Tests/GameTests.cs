@@ -139,6 +139,7 @@ public class GameTests
 	{
 		Lobby(a => {
 			LobbyTests.TwoFriends(a);
+			a.TodayFruitId = 2;	// not the friends' fruit 1, which the lobby would offer to exchange on the way back
 			a.TodayPlayCount = 5;
 			for (int i = 0; i < 3; i++)
 				a.GetMission(2, i).Complete = true;	// the one-chance shop (mission 2) is bought out: no offer on the way back
