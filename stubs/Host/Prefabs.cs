@@ -21,7 +21,11 @@ public static class Prefabs {
 			s.m_prefabFruitPoint = Load("Prefabs/UI/LobbyFruitPoint");
 		}); } },
 		// The lobby's sub-screens are saved inactive until shown.
-		{ "Prefabs/UI/LobbyMyInfo", p => { Put<LobbyMyInfo>(p); p.SetActive(false); } },
+		{ "Prefabs/UI/LobbyMyInfo", p => {
+			Put<LobbyMyInfo>(p);
+			Put<LobbyHeart>(Child(p, "Heart"), h => h.m_uiHeartIcon = Many<GameObject>(h, "Heart", 5));	// the hearts that charge
+			p.SetActive(false);
+		} },
 		{ "Prefabs/UI/LobbyMain", p => { Put<LobbyMain>(p); Put<OpenGooglePlayGame>(Child(p, "GooglePlayGame")); p.SetActive(false); } },
 		{ "Prefabs/UI/LobbyReady", p => { p.AddComponent<AudioSource>(); Put<LobbyReady>(p, r => r.m_uiIconDecoParent = Many<GameObject>(r, "Deco", 3)); p.SetActive(false); } },
 		{ "Prefabs/UI/LobbyShop", p => { Put<LobbyShop>(p); p.SetActive(false); } },
