@@ -60,7 +60,7 @@ public static class Scenes {
 		root.SetActive(true);
 	}
 
-	static Component Add(GameObject go, Type t) {
+	internal static Component Add(GameObject go, Type t) {
 		return (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(t).Invoke(go, null);
 	}
 
@@ -81,7 +81,7 @@ public static class Scenes {
 			}
 	}
 
-	internal static object Blank(Component owner, string name, Type type, int depth) {
+	static object Blank(Component owner, string name, Type type, int depth) {
 		if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
 		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
 		if (type == typeof(GameObject) || type == typeof(Transform) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)) {

@@ -161,10 +161,10 @@ public static class Prefabs {
 		// One effect template a GameEffectType, saved inactive.
 		g.m_gameEffect = new GameEffectUI[(int)global::GameScene.GameEffectType.kMax];
 		GameObject effects = Child(g.gameObject, "Effects");
+		EffectText[] templates = Many<EffectText>(g, "Effect", g.m_gameEffect.Length);
 		for (int i = 0; i < g.m_gameEffect.Length; i++) {
-			EffectText effect = Many<EffectText>(g, "Effect", 1)[0];
-			effect.gameObject.SetActive(false);
-			g.m_gameEffect[i] = new GameEffectUI { m_prefab = effect.gameObject, m_uiParent = effects, m_max = 2 };
+			templates[i].gameObject.SetActive(false);
+			g.m_gameEffect[i] = new GameEffectUI { m_prefab = templates[i].gameObject, m_uiParent = effects, m_max = 2 };
 		}
 		g.m_bonus.m_uiFruit = Many<UISprite>(g, "BonusFruit", (int)Const.ItemFruitType.kMax);
 		foreach (UISprite s in g.m_bonus.m_uiFruit) Put<TweenController>(s.gameObject);
@@ -248,7 +248,7 @@ public static class Prefabs {
 	}
 
 	static Component Put(GameObject go, Type type, Action<Component> refs) {
-		Component c = go.GetComponent(type.Name) ?? (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(go, null);
+		Component c = go.GetComponent(type.Name) ?? Scenes.Add(go, type);
 		if (refs != null) refs(c);
 		Scenes.FillBlanks(c);
 		return c;
