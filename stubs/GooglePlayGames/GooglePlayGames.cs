@@ -1,6 +1,7 @@
 // Stand-in for Google Play Games (the game's build of the plug-in, with its own CompleteAchivement,
 // GetCheckCompleteAchivement, SetScore...): a sign-in service with no Google here. The player is signed in
-// once the scripts' own Authenticate call has run; achievements and leaderboard scores are kept in memory.
+// once the scripts' own Authenticate call has run; achievements and leaderboard scores are kept in memory, and
+// showing them prints them to the log.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
@@ -122,11 +123,13 @@ namespace GooglePlayGames
 
 		public void ShowAchievementsUI()
 		{
+			UnityEngine.Debug.Log("[Play Games] achievements shown: " + mAchievements.Count);
 			foreach (Achievement a in mAchievements.Values) UnityEngine.Debug.Log("Achievement " + a.Id + ": " + a.Progress + "%");
 		}
 
 		public void ShowLeaderboardUI()
 		{
+			UnityEngine.Debug.Log("[Play Games] leaderboards shown: " + mScores.Count);
 			foreach (KeyValuePair<string, long> s in mScores) UnityEngine.Debug.Log("Leaderboard " + s.Key + ": " + s.Value);
 		}
 	}
@@ -166,12 +169,14 @@ namespace PgEventEnums
 
 namespace GooglePlayGames
 {
-	// Signed in with the player; no quest is offered, so loading and showing them give nothing.
+	// Signed in with the player; no quest is offered, so loading and showing them give nothing but a line in the log.
 	class EventQuestBridge : AndroidJavaObject
 	{
 		protected override object Answer(string methodName, object[] args)
 		{
-			return methodName == "isSignedIn" ? (object)PlayGamesPlatform.Instance.IsAuthenticated() : null;
+			if (methodName == "isSignedIn") return PlayGamesPlatform.Instance.IsAuthenticated();
+			UnityEngine.Debug.Log("[Play Games] quest bridge " + methodName + ": no quest");
+			return null;
 		}
 	}
 }

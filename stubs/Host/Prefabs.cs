@@ -26,7 +26,7 @@ public static class Prefabs {
 			Put<LobbyHeart>(Child(p, "Heart"), h => h.m_uiHeartIcon = Many<GameObject>(h, "Heart", 5));	// the hearts that charge
 			p.SetActive(false);
 		} },
-		{ "Prefabs/UI/LobbyMain", p => { Put<LobbyMain>(p); Put<OpenGooglePlayGame>(Child(p, "GooglePlayGame")); p.SetActive(false); } },
+		{ "Prefabs/UI/LobbyMain", p => { Put<LobbyMain>(p); GooglePlay(Child(p, "GooglePlayGame")); p.SetActive(false); } },
 		{ "Prefabs/UI/LobbyReady", p => { p.AddComponent<AudioSource>(); Put<LobbyReady>(p, r => r.m_uiIconDecoParent = Many<GameObject>(r, "Deco", 3)); p.SetActive(false); } },
 		{ "Prefabs/UI/LobbyShop", p => { Put<LobbyShop>(p); p.SetActive(false); } },
 		{ "Prefabs/UI/LobbyFruitPoint", p => { Put<LobbyFruitPoint>(p, f => {
@@ -59,6 +59,7 @@ public static class Prefabs {
 		{ "Prefabs/Popup/presentcashshop", p => Put<PresentCashShopPopup>(p, s => s.m_shopSlot = Slots<CashShopSlot>(s, 6)) },
 		{ "Prefabs/Popup/onechanceshop", p => Put<OneChanceShopPopup>(p, s => s.m_shopSlot = Slots<ChanceShopSlot>(s, 3)) },
 		{ "Prefabs/Popup/fruitpoint_openbox", p => Put<FruitPointOpenBox>(p, s => s.m_uiSelect = Slots<FruitPointOpenSelect>(s, 5)) },
+		{ "Prefabs/Slot/achievement", p => Put<AchievementSlot>(p, s => { s.m_uiProgress = Many<UILabel>(s, "Progress", 3); s.m_uiComplete = Many<GameObject>(s, "Complete", 3); }) },
 		{ "Prefabs/Popup/guide", p => Put<GuidePopup>(p, g => {
 			g.m_uiCover = Many<GameObject>(g, "Cover", 40);
 			g.m_uiItemIcon = Many<GameObject>(g, "ItemIcon", 20);
@@ -86,7 +87,7 @@ public static class Prefabs {
 		{ "Popup/rankup", typeof(RankUpPopup) }, { "Popup/rewarditem", typeof(RewardItemPopup) },
 		{ "Popup/todayfruit", typeof(TodayFruitPopup) }, { "Popup/event_trygamepoint", typeof(EventTryGamePointPopup) },
 		{ "Popup/event_collectitem", typeof(EventCollectItemPopup) },
-		{ "Slot/achievement", typeof(AchievementSlot) }, { "Slot/dailyrank", typeof(DailyRankSlot) },
+		{ "Slot/dailyrank", typeof(DailyRankSlot) },
 		{ "Slot/decolist", typeof(DecoListSlot) }, { "Slot/event_trygamepoint", typeof(EventTryGamePointSlot) },
 		{ "Slot/event_collectitem", typeof(EventCollectItemSlot) }, { "Slot/friend_guestfriend", typeof(FriendGuestFriendSlot) },
 		{ "Slot/friend_presentcash", typeof(FriendPresentCashSlot) }, { "Slot/friend_request", typeof(FriendRequestSlot) },
@@ -140,6 +141,40 @@ public static class Prefabs {
 
 	static ShotTypeParam Shots() {
 		return new ShotTypeParam { shotParam = new ShotParam[] { new ShotParam { prefab = Load("Prefabs/Game/Shot"), speed = new Vector3(0f, 1500f, 0f) } } };
+	}
+
+	// The Google Play button, with its new-mark, and its game-service menu, closed: the menu's four buttons, each with
+	// its new-mark (found in the button's Awake), and the open and close tweens that scale the menu in and out.
+	static void GooglePlay(GameObject button) {
+		button.AddComponent<UIButtonMessage>().functionName = "OnBtMessage";
+		Put<OpenGooglePlayGame>(button, g => {
+			g.m_uiHeadNewmark = Put<VisibleSprite>(Child(button, "Newmark"));
+			GameObject menu = Child(button, "GameService");
+			g.m_uiBtnGameService = Put<TweenController>(menu);
+			g.m_uiBtnGameService.tweenOpenAnim.tweenScaleList = new TweenScale[] { Scale(menu, Vector3.zero, Vector3.one) };
+			g.m_uiBtnGameService.tweenCloseAnim.tweenScaleList = new TweenScale[] { Scale(menu, Vector3.one, Vector3.zero) };
+			g.m_uiAchievementNewmark = MenuButton<OpenAchievement>(menu);
+			MenuButton<OpenLeaderboard>(menu);
+			g.m_uiQuestNewmark = MenuButton<OpenEventQuest>(menu);
+			g.m_uiMissionNewmark = MenuButton<OpenGameMission>(menu);
+			menu.SetActive(false);
+		});
+	}
+
+	static TweenScale Scale(GameObject go, Vector3 from, Vector3 to) {
+		TweenScale tween = go.AddComponent<TweenScale>();
+		tween.enabled = false;
+		tween.duration = 0.2f;
+		tween.from = from;
+		tween.to = to;
+		return tween;
+	}
+
+	static VisibleSprite MenuButton<T>(GameObject menu) where T : Component {
+		GameObject button = Child(menu, typeof(T).Name);
+		VisibleSprite newmark = Put<VisibleSprite>(Child(button, "Newmark"));
+		button.AddComponent<T>();
+		return newmark;
 	}
 
 	static void GameScene(GameScene g) {

@@ -87,6 +87,37 @@ public class LobbyTests
 		Assert.DoesNotContain("[Exception]", World.Log.ToString());
 	}
 
+	// The Google Play button signs in and opens its game-service menu, whose buttons open the missions popup, show the
+	// achievements and the leaderboard and ask the quest bridge for the event quests; pressed again, it closes the menu.
+	// An achievement reached in the last game puts up the new-marks that the missions and achievements buttons take down.
+	[Fact]
+	public void TheGooglePlayButtonSignsInAndItsMenuReachesMissionsAchievementsLeaderboardAndQuests()
+	{
+		EnterLobby(x => x.GetMission(1, 0).Param = 5);
+		OpenGooglePlayGame google = Find<OpenGooglePlayGame>();
+		Transform menu = google.m_uiBtnGameService.transform;
+		Assert.True(google.m_uiMissionNewmark.gameObject.activeSelf && google.m_uiAchievementNewmark.gameObject.activeSelf);
+		Assert.False(GooglePlayGames.PlayGamesPlatform.Instance.IsAuthenticated());
+
+		google.SendMessage("OnClick");
+		Until(() => menu.gameObject.activeSelf && menu.localScale == Vector3.one);
+		Assert.True(GooglePlayGames.PlayGamesPlatform.Instance.IsAuthenticated());
+		menu.GetComponentInChildren<OpenGameMission>().SendMessage("OnClick");
+		Find<AchievementPopup>();
+		Assert.False(google.m_uiMissionNewmark.gameObject.activeSelf);
+		menu.GetComponentInChildren<OpenAchievement>().SendMessage("OnClick");
+		Assert.False(google.m_uiAchievementNewmark.gameObject.activeSelf);
+		menu.GetComponentInChildren<OpenLeaderboard>().SendMessage("OnClick");
+		menu.GetComponentInChildren<OpenEventQuest>().SendMessage("OnClick");
+		Assert.Contains("[Play Games] achievements shown", World.Log.ToString());
+		Assert.Contains("[Play Games] leaderboards shown", World.Log.ToString());
+		Assert.Contains("[Play Games] quest bridge showQuests", World.Log.ToString());
+
+		google.SendMessage("OnClick");
+		Until(() => menu.localScale == Vector3.zero);
+		Assert.DoesNotContain("[Exception]", World.Log.ToString());
+	}
+
 	[Fact]
 	public void ReceivingAMailAddsItsRewardAndTakesItFromTheMailBox()
 	{

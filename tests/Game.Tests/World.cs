@@ -30,6 +30,7 @@ public static class World
 		typeof(ObjectPoolManager).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(ResourceManager).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(Friends).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);	// the platform's friend list
+		typeof(GooglePlayGames.PlayGamesPlatform).GetField("sInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);	// the Google Play sign-in
 		Engine.onLoadLevel = Scenes.Load;
 		Engine.onLoadPrefab = Prefabs.Fill;
 		Scenes.Load(1);
