@@ -253,4 +253,68 @@ public class LobbyTests
 			Assert.Equal(1000 + content.RewardAmount, a.Gold);
 		}
 	}
+
+	// Lobby > fruit store: too few fruit points open no box, and the notice says so; today's fruit is exchanged for
+	// fruit points (LobbyFruitPoint), and a box bought with them (FruitPointOpenBox) gives the reward its slot shows.
+	[Fact]
+	public void TodaysFruitBuysFruitPointsThatOpenABoxWithItsReward()
+	{
+		Account a = null;
+		EnterLobby(x => { a = x; x.Gold = 0; x.Cash = 0; x.TodayFruitId = 3; x.TodayFruitNecessary = 10; x.Fruit[2] = 15; x.FruitPoint = 50; });
+		Press(Find<LobbyMain>(), "Bt_FruitStore");
+		LobbyFruitPoint store = Find<LobbyFruitPoint>();
+		Press(store, "Bt_OpenBox");
+		Assert.Equal(ResourceManager.Instance.GetString("ui_notenough_fruitpoint"), PopupManager.Instance.m_uiNoticeSimple.m_LbMessage.text);
+		Assert.False(PopupManager.Instance.IsActivePopup("fruitpoint_openbox"));
+
+		Press(store, "Bt_Exchange");
+		Until(() => PlayerInfo.Instance.FruitPoint == 150);
+		Assert.Equal(5, PlayerInfo.Instance.GetFruitAmount(2));
+		Assert.Equal(20, PlayerInfo.Instance.TodayFruitNecessary);
+		lock (a) {
+			Assert.Equal(5, a.Fruit[2]);
+			Assert.Equal(150, a.FruitPoint);
+		}
+
+		Press(store, "Bt_OpenBox");
+		FruitPointOpenBox box = Find<FruitPointOpenBox>();
+		Press(box, "Bt_Select01");
+		Until(() => PopupManager.Instance.IsActivePopup("rewarditem"));
+		string shown = box.m_uiSelect[0].m_uiResultItemName.text;
+		Reward reward = Array.Find(GameData.kFruitBox, r => ItemCategoryInfo.Instance.GetItemName((Const.ItemCategory)r.Category, r.ItemId, r.Amount) == shown);
+		Assert.NotNull(reward);
+		Const.ItemCategory[] kinds = { Const.ItemCategory.kGold, Const.ItemCategory.kCash, Const.ItemCategory.kHeart, Const.ItemCategory.kBoostItem };
+		int[] held = { 0, 0, 5, 0 };	// of each kind (boost item 1), before
+		held[Array.IndexOf(kinds, (Const.ItemCategory)reward.Category)] += reward.Amount;
+		InvenItem boost = PlayerInfo.Instance.GetInvenItem(Const.ItemCategory.kBoostItem, 1);
+		Assert.Equal(held, new[] { PlayerInfo.Instance.Gold, PlayerInfo.Instance.Cash, PlayerInfo.Instance.Heart, boost == null ? 0 : boost.Amount });
+		Assert.Equal(50, PlayerInfo.Instance.FruitPoint);
+		lock (a) {
+			OwnedItem owned = a.GetItem(Const.ItemCategory.kBoostItem, 1);
+			Assert.Equal(held, new[] { a.Gold, a.Cash, a.Heart, owned == null ? 0 : owned.Amount });
+			Assert.Equal(50, a.FruitPoint);
+		}
+	}
+
+	// Two of three hearts spent longer ago than the charging time are back at login, on the client as on the server;
+	// the lobby's heart bar (LobbyHeart) charges the last one when its time is up, a few seconds later.
+	[Fact]
+	public void SpentHeartsChargeBackAtLoginAndWhileTheLobbyIsOpen()
+	{
+		Account a = null;
+		EnterLobby(x => { a = x; x.Heart = 2; x.LastHeartTime = Account.Now - 3 * Const.kHeartChargingTime + 8; });
+		LobbyHeart bar = Find<LobbyHeart>();
+		Assert.Equal(4, PlayerInfo.Instance.Heart);
+		Assert.False(bar.m_uiHeartIcon[4].activeSelf);
+		lock (a)
+			Assert.Equal(4, a.Heart);
+
+		Until(() => bar.m_uiHeartIcon[4].activeSelf);
+		Assert.Equal("Max", bar.m_uiHeartText.text);
+		Assert.Equal(5, PlayerInfo.Instance.Heart);
+		lock (a) {
+			a.UpdateHeart();	// what the server counts at its next page
+			Assert.Equal(5, a.Heart);
+		}
+	}
 }
