@@ -6,14 +6,20 @@ using Xunit;
 // rules they rest on: not enough gold, a locked character.
 public class ShopTests
 {
-	// Lobby > Shop > the category's tab > the item's slot: its info popup (the slot's button calls ShowDetailPopup).
-	static ItemInfoPopup OpenItem(string tab, Const.ItemCategory category, int itemId)
+	// Lobby > Shop, once its first list has come (until then a tab's list may be made again).
+	static LobbyShop OpenShop()
 	{
 		if (!SceneManager.Instance.GetLobbyScene().IsSubScene(LobbyScene.LobbySubScene.kShop)) {
 			LobbyTests.Press(LobbyTests.Find<LobbyMain>(), "Bt_Shop");
 			LobbyTests.Until(() => ExperienceItemInfo.Instance.IsInitList());	// the shop's first list is asked for
 		}
-		LobbyTests.Press(LobbyTests.Find<LobbyShop>(), tab);
+		return LobbyTests.Find<LobbyShop>();
+	}
+
+	// Lobby > Shop > the category's tab > the item's slot: its info popup (the slot's button calls ShowDetailPopup).
+	static ItemInfoPopup OpenItem(string tab, Const.ItemCategory category, int itemId)
+	{
+		LobbyTests.Press(OpenShop(), tab);
 		ShopSlot slot = null;
 		LobbyTests.Until(() => (slot = (ShopSlot)System.Array.Find(Object.FindObjectsOfType(typeof(ShopSlot)),
 			o => ((ShopSlot)o).Category == category && ((ShopSlot)o).ItemId == itemId && !((ShopSlot)o).Experience)) != null);
@@ -140,5 +146,84 @@ public class ShopTests
 			Assert.Equal(40 - (int)locked.Price, a.Cash);
 			Assert.Equal(40000 - unlocked.UnlockedPrice, a.Gold);
 		}
+	}
+
+	// What the shop offers to put in use is worn, here and on the server (LobbyScene's select_character and select_pet):
+	// the character just bought ("use it now?" yes) and the pet just hatched from an egg (its popup's select).
+	[Fact]
+	public void ACharacterBoughtAndAPetHatchedInTheShopArePutInUse()
+	{
+		Account a = null;
+		LobbyTests.EnterLobby(x => { a = x; x.Cash = 30; x.Gold = 3000; });
+		ItemInfoPopup popup = OpenItem("Bt_ShopChar", Const.ItemCategory.kCharacter, 3);
+		Buy(popup, "btn_cash");
+		LobbyTests.Until(() => Notice() != null);	// "use it now?"
+		LobbyTests.Press(PopupManager.Instance.m_uiNotice, "Bt_Yes");
+		LobbyTests.Until(() => PlayerInfo.Instance.CharacterId == 3);
+		LobbyTests.Press(popup, "btn_close");
+
+		Buy(OpenItem("Bt_ShopPet", Const.ItemCategory.kPetEgg, 1), "btn_gold");
+		PetEggOpenPopup egg = LobbyTests.Find<PetEggOpenPopup>();
+		Assert.True(egg.m_uiBtOkSelect.activeSelf);
+		LobbyTests.Press(egg, "Bt_Select");
+		LobbyTests.Until(() => PlayerInfo.Instance.PetId > 0);
+		Assert.NotNull(PlayerInfo.Instance.GetInvenItem(Const.ItemCategory.kPet, PlayerInfo.Instance.PetId));
+		lock (a) {
+			Assert.Equal(3, a.CharacterId);
+			Assert.Equal(PlayerInfo.Instance.PetId, a.PetId);
+		}
+	}
+
+	// Two decos owned: the deco list's info popup (from its slot) and the shop's deco tab (the slot's select) each put
+	// one on, here and on the server.
+	[Fact]
+	public void OwnedDecosArePutOnFromTheDecoListAndTheShop()
+	{
+		Account a = null;
+		LobbyTests.EnterLobby(x => {
+			a = x;
+			x.Items(Const.ItemCategory.kDeco)[1] = new OwnedItem { Id = 1 };
+			x.Items(Const.ItemCategory.kDeco)[2] = new OwnedItem { Id = 2 };
+		});
+		LobbyShop shop = OpenShop();
+		LobbyTests.Press(shop, "Bt_DecoList");
+		DecoListSlot owned = System.Array.Find(LobbyTests.Find<DecoListPopup>().GetComponentsInChildren<DecoListSlot>(), s => s.m_uiHave.activeSelf);
+		owned.SendMessage("OnBtDecoListSlot", owned.gameObject);
+		ItemInfoDecoPopup info = LobbyTests.Find<ItemInfoDecoPopup>();
+		int first = info.ItemId, second = 3 - first;
+		LobbyTests.Press(info, "btn_select");
+		LobbyTests.Until(() => PlayerInfo.Instance.IsSelectedDeco(first));
+		info.ClosePopup();
+		LobbyTests.Press(LobbyTests.Find<DecoListPopup>(), "btn_close");
+
+		LobbyTests.Press(shop, "Bt_ShopDeco");
+		ShopSlotDeco slot = null;
+		LobbyTests.Until(() => (slot = System.Array.Find(shop.GetComponentsInChildren<ShopSlotDeco>(), s => s.ItemId == second)) != null);
+		LobbyTests.Press(slot, "btn_select");
+		LobbyTests.Until(() => PlayerInfo.Instance.IsSelectedDeco(second));
+		Assert.True(PlayerInfo.Instance.IsSelectedDeco(first));
+		lock (a) {
+			Assert.True(a.GetItem(Const.ItemCategory.kDeco, 1).Selected);
+			Assert.True(a.GetItem(Const.ItemCategory.kDeco, 2).Selected);
+		}
+	}
+
+	// The gem shop's first product: the market's billing (the stand-in) never answers paid, so no gems come, on the
+	// client or the server, and the loading popup closes at BillingManager's own time-out (20 s).
+	[Fact]
+	public void BuyingGemsUnpaidAddsNoGemsAndTheLoadingClosesAtTheTimeOut()
+	{
+		Account a = null;
+		LobbyTests.EnterLobby(x => { a = x; x.Cash = 10; });
+		LobbyTests.Press(LobbyTests.Find<LobbyMyInfo>(), "btn_cash");
+		LobbyTests.Press(LobbyTests.Find<CashShopPopup>(), "btn_001");
+		GameObject loading = PopupManager.Instance.m_uiLoading.gameObject;
+		Assert.True(loading.activeSelf);
+		float start = Time.time;
+		Assert.True(World.RunUntil(() => !loading.activeSelf), World.Log.ToString());
+		Assert.InRange(Time.time - start, 19.9f, 20.5f);
+		Assert.Equal(10, PlayerInfo.Instance.Cash);
+		lock (a)
+			Assert.Equal(10, a.Cash);
 	}
 }
