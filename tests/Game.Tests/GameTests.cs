@@ -358,4 +358,30 @@ public class GameTests
 		Assert.True(World.RunUntil(() => SceneManager.Instance.GetGameScene() != null && SceneManager.Instance.GetGameScene().IsPlaying, 300), World.Log.ToString());
 		return SceneManager.Instance.GetGameScene();
 	}
+
+	// The revive boost item: the hit that empties the HP does not end the game; the player rises with HP again and plays
+	// on, and the item is spent (its one use is gone).
+	[Fact]
+	public void WithTheReviveItemThePlayerWhoDiesOnceGoesOnPlaying()
+	{
+		int revive = (int)Const.BoostItemType.kRevive;
+		Lobby(a => a.Items(Const.ItemCategory.kBoostItem)[revive] = new OwnedItem { Id = revive, Amount = 1 });
+		GameScene game = StartGame();
+		Assert.True(PlayerInfo.Instance.IsBoost(Const.BoostItemType.kRevive));
+		Player player = GameGlobalManager.Instance.Player;
+		player.CollideEnemy(null);
+		Assert.True(player.IsDie);
+
+		Assert.True(World.RunUntil(() => !player.IsDie, 300), World.Log.ToString());
+		float distance = game.Distance;
+		World.RunUntil(() => false, 30);
+		Assert.True(game.IsPlaying);
+		Assert.True(game.Distance > distance);
+		Assert.True(SceneManager.Instance.IsScene(Const.SceneType.kGameScene));
+		Assert.False(PlayerInfo.Instance.IsBoost(Const.BoostItemType.kRevive));
+		Assert.Equal(0, PlayerInfo.Instance.GetInvenItem(Const.ItemCategory.kBoostItem, revive).Amount);
+		lock (World.Server.Account)
+			Assert.Equal(0, World.Server.Account.GetItem(Const.ItemCategory.kBoostItem, revive).Amount);
+		Assert.DoesNotContain("[Exception]", World.Log.ToString());
+	}
 }

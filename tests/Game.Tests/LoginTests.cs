@@ -133,4 +133,43 @@ public class LoginTests
 		Engine.RunFrame();
 		Assert.NotNull(SceneManager.Instance.GetLoginScene());
 	}
+
+	// The day's first login: the daily present comes by mail, its popup, the platform's notices in turn (one shown only
+	// on the day's first login), then today's fruit; once each is closed the lobby is ready.
+	[Fact]
+	public void TheDaysFirstLoginShowsTheDailyPresentTheNoticesAndTodaysFruitBeforeTheLobby()
+	{
+		World.NewGame();
+		Register();
+		Account a = World.Server.Account;
+		lock (a) {
+			a.LoginDay = Account.Now / 86400 - 1;
+			a.Notices.Add(new PlatformNotice { Title = "Event", Content = "Double gold" });
+			a.Notices.Add(new PlatformNotice { Title = "Daily", Content = "Once a day", Frequency = true, FrequencyTime = 24 });
+		}
+		StartLogin();
+		DailyPresentPopup present = LobbyTests.Find<DailyPresentPopup>();
+		Assert.Equal(1, PlayerInfo.Instance.MailBoxCount);
+		lock (a) {
+			Assert.Equal(GameData.kMsgDailyPresent, Assert.Single(a.Mails).Msg);
+			Assert.Equal((int)Const.ItemCategory.kHeart, a.Mails[0].Category);
+		}
+		World.RunUntil(() => false, 30);
+		Assert.False(PopupManager.Instance.m_uiNotice.gameObject.activeSelf);	// the present comes first, alone
+		LobbyTests.Press(present, "Bt_Ok");
+
+		Notice notice = PopupManager.Instance.m_uiNotice;
+		foreach (string content in new[] { "Double gold", "Once a day" }) {
+			LobbyTests.Until(() => notice.gameObject.activeSelf);
+			Assert.Equal(content, notice.m_LbMessage.text);
+			Assert.Null(Object.FindObjectOfType(typeof(TodayFruitPopup)));
+			LobbyTests.Press(notice, "Bt_Ok");
+		}
+		TodayFruitPopup fruit = LobbyTests.Find<TodayFruitPopup>();
+		Assert.False(notice.gameObject.activeSelf);
+		Assert.False(SceneManager.Instance.GetLobbyScene().LobbyWait);
+		LobbyTests.Press(fruit, "Bt_Close");
+		LobbyTests.Until(() => SceneManager.Instance.GetLobbyScene().LobbyWait);
+		Assert.DoesNotContain("[Exception]", World.Log.ToString());
+	}
 }
