@@ -43,7 +43,7 @@ public class LobbyTests
 	}
 
 	// What the button opens, once shown.
-	static T Open<T>(Component from, string button) where T : Component
+	internal static T Open<T>(Component from, string button) where T : Component
 	{
 		if (button.StartsWith("Show"))
 			from.SendMessage(button);

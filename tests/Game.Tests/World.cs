@@ -20,6 +20,7 @@ public static class World
 		Engine.Reset();
 		PlayerPrefs.DeleteAll();
 		PlayerInfo.Release();
+		OptionInfo.Release();
 		FriendInfo.Release();
 		GameFriendsInfo.Release();
 		ShopItemInfo.Release();
