@@ -32,6 +32,7 @@ public class ModeStrategyBonus : ModeStrategy
 	private int m_patternIndex;
 
 	private bool m_isInit;
+	private float m_addedBonusTime;// 能力で加算中のボーナス時間
 
 	public class BonusItemPattern
 	{
@@ -134,11 +135,14 @@ public class ModeStrategyBonus : ModeStrategy
 	{		
 		float bonusTime = 0;
 		bool isDecrementCount = false;
+		this.m_modeTime = this.m_modeTime - m_addedBonusTime;
+		m_addedBonusTime = 0;
 		if ( PlayerInfo.Instance.TryGetAbilityParam( Const.AbilitySkillType.kIncreaseBonusTime, out bonusTime, out isDecrementCount) ) {
 			if ( isDecrementCount && GameGlobalManager.Instance.Pet ) {
 				GameGlobalManager.Instance.Pet.UseSkill();
 			}
 			this.m_modeTime = this.m_modeTime + bonusTime;
+			m_addedBonusTime = bonusTime;
 		}
 		
 		base.SetMode( player );
