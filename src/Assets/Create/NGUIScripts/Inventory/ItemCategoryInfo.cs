@@ -127,6 +127,10 @@ public class ItemCategoryInfo
 				{
 					iconInfo = GetItemIconInfo(category, 1);
 				}
+				if (iconInfo == null)
+				{
+					return null;
+				}
 				return iconInfo.IconPrefab;
 			}
 		}
