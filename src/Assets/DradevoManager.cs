@@ -85,6 +85,7 @@ public class DradevoManager : MonoBehaviour
 		yield return m_www;
 		
 		StopCoroutine( "CheckTimeout" );
+		m_timeOut = false;
 
 		m_waitingServerResponse = false;
 		
