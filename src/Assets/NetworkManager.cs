@@ -398,12 +398,22 @@ public class NetworkManager : MonoBehaviour
 
 		StartCoroutine( "CheckTimeout" );
 
-		yield return m_www;
+		while ( m_www != null && !m_www.isDone )
+		{
+			yield return null;
+		}
 		
 		StopCoroutine( "CheckTimeout" );
 
+		if ( m_www == null )
+		{
+			m_waitingServerResponse = false;
+			--m_waitingCount;
+			yield break;
+		}
+
 		string output;
-		if ( zip )
+		if ( zip && m_www.error == null )
 		{
 			using ( System.IO.MemoryStream ms = new System.IO.MemoryStream(m_www.bytes) )		
 			{
@@ -431,7 +441,19 @@ public class NetworkManager : MonoBehaviour
 		}
 		else
 		{
-			m_xmlDoc.LoadXml(output);
+			try
+			{
+				m_xmlDoc.LoadXml(output);
+			}
+			catch ( XmlException )
+			{
+				m_success = false;
+				m_waitingServerResponse = false;
+				m_www.Dispose();
+				m_www = null;
+				--m_waitingCount;
+				yield break;
+			}
 			
 			if ( m_www.responseHeaders.ContainsKey( "SET-COOKIE" ) )
 			{
@@ -469,10 +491,10 @@ public class NetworkManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(20.0f);
 		
-		StopCoroutine( "Send" );
+		m_www.Dispose();
+		m_www = null;
 		
 		m_success = false;
-		m_waitingServerResponse = false;
 		
 		PopupManager.Instance.CloseLoading();
 		
