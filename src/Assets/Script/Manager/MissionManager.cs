@@ -550,7 +550,7 @@ public class MissionManager : MonoBehaviour
 		case Const.MissionType.kGameBoostItem:
 			if (content.Param02 == 0)
 			{
-				resultParam++;
+				resultParam += boostItemId.Count;
 			}
 			else
 			{
