@@ -419,7 +419,7 @@ public class PopupManager : MonoBehaviour {
 				}
 
 				if (param.GameObject == null) {
-					AddNotice(param.Type, param.Title, param.Msg, true);
+					AddNotice(param.Type, param.Title, param.Msg, param.onCallback, true);
 				}
 				else if (param.GameObject.activeSelf != false) {
 					AddNotice(param.Type, param.Title, param.Msg, param.GameObject, param.Function, true);
