@@ -79,6 +79,8 @@ public class ProfileManager : MonoBehaviour {
 	
 	IEnumerator DownLoadProfile( string userKey , string profileURL, bool update  ) 
 	{	
+		onResponse callback = OnResponseTexture;
+		OnResponseTexture = null;
 		if (profileURL.LastIndexOf(".gif") == -1) {	// 이미지 변환이 지원이 안 된다.
 			int tryCount = 3;
 			while (tryCount > 0) {
@@ -90,9 +92,8 @@ public class ProfileManager : MonoBehaviour {
 					if( www.texture != null) {
 						Add( userKey , www.texture, update );
 						
-						if ( OnResponseTexture != null ) {
-							OnResponseTexture();
-							OnResponseTexture = null;
+						if ( callback != null ) {
+							callback();
 						}
 					}
 					break;
