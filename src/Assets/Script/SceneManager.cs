@@ -72,6 +72,7 @@ public class SceneManager : MonoBehaviour {
 		
 		if(m_sceneType!=Const.SceneType.kInvalid) {
 			Destroy(m_scene);
+			m_scenePrefab[(int)m_sceneType] = null;
 	
 			Resources.UnloadUnusedAssets();
 			
