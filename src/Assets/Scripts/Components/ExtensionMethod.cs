@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Security.Cryptography;
 
 
@@ -34,7 +35,7 @@ public static class Extension
 
 		float floatValue;
 
-		floatValue = (float)Convert.ToDouble(s);
+		floatValue = (float)Convert.ToDouble(s, CultureInfo.InvariantCulture);
 
 		return floatValue;
 	}
