@@ -154,6 +154,7 @@ public class Help
 	public static Vector3 GetSpherePosPer5Angle(int angle)
 	{
 		int index = angle / 5;
+		if (index < 0) index += 72;
 		return kSpherePosPer5Angle[index];
 	}
 }
