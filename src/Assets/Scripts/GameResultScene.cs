@@ -167,6 +167,8 @@ public class GameResultScene : Scene {
             }
         }
  
+        PopupManager.Instance.CloseLoading();
+
         if (addFruitPoint > 0) {
             PlayerInfo.Instance.AddFruitPoint(addFruitPoint, Const.FruitPointAddType.kRankUp);
             
