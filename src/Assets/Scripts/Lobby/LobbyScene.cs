@@ -1098,7 +1098,6 @@ public class LobbyScene : Scene
 			if (MissionManager.Instance.RequestInPlayerInfo.Count > 0)
 			{
 				yield return StartCoroutine("RequestMissionParam", MissionManager.Instance.RequestInPlayerInfo);
-				MissionManager.Instance.RequestInPlayerInfo.Clear();
 			}
 
 			// recv 결과를 가지고 CheckEnableReward 수행
@@ -1109,7 +1108,6 @@ public class LobbyScene : Scene
 		if (MissionManager.Instance.RequestInEtc.Count > 0)
 		{
 			yield return StartCoroutine("RequestMissionParam", MissionManager.Instance.RequestInEtc);
-			MissionManager.Instance.RequestInEtc.Clear();
 		}
 	}
 
@@ -1130,9 +1128,10 @@ public class LobbyScene : Scene
 	{
 		Post message = new Post("req_mission.php");
 		message.AddField("strId", NetworkManager.Instance.Userkey);
-		for (int i = 0; i < data.Count; ++i)
+		List<MissionUserData> sent = new List<MissionUserData>(data);
+		for (int i = 0; i < sent.Count; ++i)
 		{
-			MissionUserData userData = data[i];
+			MissionUserData userData = sent[i];
 
 			string field = string.Empty;
 			field = "mission_id[" + i + "]";
@@ -1153,6 +1152,11 @@ public class LobbyScene : Scene
 			{
 				XmlDocument xml = NetworkManager.Instance.GetResponseXml();
 				int code = ((XmlNode)xml).GetInnerValue("response/code").ToInt();
+
+				foreach (MissionUserData sentData in sent)
+				{
+					data.Remove(sentData);
+				}
 
 				if (code == 0)
 				{
