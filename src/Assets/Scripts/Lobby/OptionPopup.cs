@@ -217,6 +217,10 @@ public class OptionPopup : Popup
             {                
                 onLogoutComplete();
             }
+            else
+            {
+                onLogoutFail();
+            }
         }
         else
         {
@@ -279,6 +283,10 @@ public class OptionPopup : Popup
             if (code == 0)
             {
                 onUnregisterComplete();
+            }
+            else
+            {
+                onUnregisterFail();
             }
         }
         else
