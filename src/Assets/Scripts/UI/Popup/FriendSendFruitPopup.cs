@@ -205,7 +205,8 @@ public class FriendSendFruitPopup : Popup
 	
 	IEnumerator RequestSendAll()
 	{
-		int count = Mathf.Min(m_fruitAmount/10, m_friendSlot.Count);
+		List<FriendSendFruitSlot> targets = m_friendSlot.FindAll(s => !s.Sent);
+		int count = Mathf.Min(m_fruitAmount/10, targets.Count);
 			
 		if (count <= 0)
 		{
@@ -217,7 +218,7 @@ public class FriendSendFruitPopup : Popup
 		message.AddField("fruitId", m_fruitId);
 		for (int i=0; i<count; ++i)
 		{
-			FriendSendFruitSlot slot = m_friendSlot[i];
+			FriendSendFruitSlot slot = targets[i];
 			{
 				string field = "strFriendIds["+i+"]";
 				message.AddField(field, slot.FriendUserKey);
@@ -247,7 +248,7 @@ public class FriendSendFruitPopup : Popup
 
 				for (int i=0; i<count; ++i)
 				{
-					FriendSendFruitSlot slot = m_friendSlot[i];
+					FriendSendFruitSlot slot = targets[i];
 					slot.Sent = true;
 
 					UserFriend friend = FriendInfo.Instance.GetUserFriend(slot.FriendUserKey);
