@@ -145,6 +145,10 @@ public class ShotManager : MonoBehaviour {
         else
         {
             shotTypeParam = GetShotTypeParam(characterId);
+            if (shotTypeParam == null)
+            {
+                shotTypeParam = GetShotTypeParam(1);
+            }
         }
 
         ShotPreLoad shotPreLoad = GetShotPreLoad(characterId, isFriend, punch);
