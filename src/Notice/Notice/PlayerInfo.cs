@@ -849,7 +849,7 @@ public class PlayerInfo
 		switch (category)
 		{
 		case	Const.ItemCategory.kGold:
-			Gold += amount;
+			AddGold(amount);
 
 			LobbyScene	scene	= SceneManager.Instance.GetLobbyScene();
 			if (scene)
