@@ -89,6 +89,7 @@ public static class Time {
 	public static float timeScale = 1, fixedDeltaTime = 0.02f;
 	public static int frameCount;
 	public static float realtimeSinceStartup { get { return (float)Engine.s_clock.Elapsed.TotalSeconds; } }
+	public static float unscaledDeltaTime { get { return Engine.frameStep; } }
 }
 
 public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }

@@ -12,6 +12,6 @@ public class Loading : Popup
 	
 	private void Update()
 	{
-		m_uiLoading.transform.Rotate(0, 0, kLoadingRotationSpeed * Time.deltaTime / Time.timeScale);
+		m_uiLoading.transform.Rotate(0, 0, kLoadingRotationSpeed * Time.unscaledDeltaTime);
 	}
 }
