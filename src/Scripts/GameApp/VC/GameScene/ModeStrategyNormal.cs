@@ -193,7 +193,7 @@ public class ModeStrategyNormal : ModeStrategy {
 			}
 		}
 		if( GameGlobalManager.Instance.Player.IsNoInput( 10.0f ) ) {	// 操作がないときに一定時間でBoxを発生させる
-			if( Time.time - m_lastNoInputCheckTime > 6.0f ) {
+			if( info != null && Time.time - m_lastNoInputCheckTime > 6.0f ) {
 				StartCoroutine( CreateMissileBox( info, true ) );
 				m_lastNoInputCheckTime = Time.time;
 			}
