@@ -1349,6 +1349,8 @@ public class LoginScene : Scene
 			if (wwwUpdate.error != null)
 			{
 				m_uiMain.SetLoadingText("[ResourceUpdate] Resource Update Fail", 10);
+				m_loginFailed = true;
+				yield break;
 			}
 			else
 			{
