@@ -19,7 +19,7 @@ public class EffectParticle : MonoBehaviour
 
     void Update()
     {
-        float _deltaTime = (Time.time - m_lastTime) / Time.timeScale;
+        float _deltaTime = Time.unscaledDeltaTime;
 
         for (int i = 0; i < m_uiParticle.Length; ++i)
         {
