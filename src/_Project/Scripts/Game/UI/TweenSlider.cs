@@ -14,6 +14,7 @@ public class TweenSlider : UITweener
     static public TweenSlider Begin (GameObject go, float duration, float val)
     {
         TweenSlider comp = UITweener.Begin<TweenSlider>(go, duration);
+        if (comp.sliderBar == null) comp.sliderBar = go.GetComponent<UISlider>();
         comp.from = comp.sliderBar.sliderValue;
         comp.to = val;
         return comp;
