@@ -287,6 +287,7 @@ public class GameTests
 		PressLobby();
 		RankUpPopup popup = null;
 		Assert.True(World.RunUntil(() => (popup = Find<RankUpPopup>()) != null, 300), World.Log.ToString());
+		Assert.False(PopupManager.Instance.m_uiLoading.gameObject.activeSelf);	// req_rankup's loading closed over the popup
 		Assert.Equal(1, FriendInfo.Instance.GetMyRank());
 		Assert.Equal(fruitPoint + GameData.kRankUpPoint, PlayerInfo.Instance.FruitPoint);
 		popup.SendMessage("OnBtMessage", new GameObject("Bt_Ok"));

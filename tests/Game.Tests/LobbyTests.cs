@@ -216,6 +216,26 @@ public class LobbyTests
 		}
 	}
 
+	// Fruit sent to one friend from its slot, then "send all": only the friend not yet sent to gets fruit.
+	[Fact]
+	public void SendAllAfterOneSlotsSendSendsOnlyToTheOthers()
+	{
+		Account a = null;
+		EnterLobby(x => { a = x; TwoFriends(x); });
+		FriendSendFruitPopup popup = OpenSendFruit();
+		FriendSendFruitSlot first = popup.GetComponentsInChildren<FriendSendFruitSlot>()[0];
+		Press(first, "btn_send");
+		Until(() => first.Sent);
+		World.RunUntil(() => false, 30);	// as long as a player looks at it
+
+		Press(popup, "Bt_SendAll");
+		Until(() => PlayerInfo.Instance.GetFruitAmount(0) == 5);
+		lock (a) {
+			Assert.Equal(3, a.GetUser("200002").FriendShip);
+			Assert.Equal(3, a.GetUser("200003").FriendShip);
+		}
+	}
+
 	// The server no longer holds the fruit the lobby counted (spent on another device): its code 61 is shown and the
 	// lobby takes the counts again from the server.
 	[Fact]

@@ -23,4 +23,25 @@ public class NetworkTests
 		Assert.StartsWith("a=", sent);
 		Assert.Equal("strId=user1&level=3&guest=1", Encrypt.AESDec(WebUtility.UrlDecode(sent.Substring(2))));
 	}
+
+	// The server out of reach for a moment: the ranking's request (bzip2) ends in the error notice, and once the server
+	// is back the next request goes through.
+	[Fact]
+	public void ARequestThatFailsWhileTheServerIsDownLeavesTheNextOnesWorking()
+	{
+		Account a = null;
+		LobbyScene lobby = LobbyTests.EnterLobby(x => a = x);
+		World.Server.Stop();
+		lobby.ReloadUserFriend();
+		LobbyTests.Until(() => !NetworkManager.Instance.IsWaiting);
+		Assert.Equal(ResourceManager.Instance.GetString("err_errormsg_404"), PopupManager.Instance.m_uiNotice.m_LbMessage.text);
+
+		World.Server = GameServer.Start();
+		lock (a) {
+			a.RankGamePoint = 900;
+			World.Server.Account = a;
+		}
+		lobby.ReloadUserFriend();
+		LobbyTests.Until(() => FriendInfo.Instance.GetMyUserFriend().RankGamePoint == 900);
+	}
 }
