@@ -3,7 +3,6 @@ using UnityEngine;
 public class EffectParticle : MonoBehaviour
 {
     public ParticleSystem[] m_uiParticle;
-    float m_lastTime;
     float m_awakeTime = 1f;
 
     void Awake()
@@ -14,7 +13,6 @@ public class EffectParticle : MonoBehaviour
     void OnEnable()
     {
         m_awakeTime = Time.time;
-        m_lastTime = Time.time;
     }
 
     void Update()
@@ -25,7 +23,5 @@ public class EffectParticle : MonoBehaviour
         {
             m_uiParticle[i].Simulate(_deltaTime, true, false);
         }
-
-        m_lastTime = Time.time;
     }
 }
