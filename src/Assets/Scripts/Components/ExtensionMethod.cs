@@ -142,14 +142,14 @@ public static class Extension
 		r.color = newColor;
 	}
 
-	public static void SetRGB(this Color c, float r, float g, float b)
+	public static void SetRGB(ref this Color c, float r, float g, float b)
 	{
 		c.r = r;
 		c.g = g;
 		c.b = b;
 	}
 
-	public static void SetColorWithoutAlpha(this Color c, Color newColor)
+	public static void SetColorWithoutAlpha(ref this Color c, Color newColor)
 	{
 		c.r = newColor.r;
 		c.g = newColor.g;

@@ -1267,11 +1267,8 @@ public class Player : MonoBehaviour
 		{
 			m_friend.SetBlink(false);
 		}
-		// フィーバー中はHPダメージ無効を維持する
-		if (!GameGlobalManager.Instance.GameScene.IsFeverTime())
-		{
-			SetNoHpDamage(false);
-		}
+		// フィーバー中のHPダメージ無効は、ブーストの設定数で維持される
+		SetNoHpDamage(false);
 	}
 	
 	/// <summary>
